@@ -174,7 +174,8 @@ public class GANSdkPlugin : MonoBehaviour, IGANSdkEvents {
     {
         // handlerName stays null until some GANSdkPlugin has run Awake, so call this only after
         // one exists in the scene.
-        GANSDKPluginAndroid.registerWithPublisherID( publisherId, handlerName);
+        if (Application.platform == RuntimePlatform.Android) GANSDKPluginAndroid.registerWithPublisherID( publisherId, handlerName);
+        else GANSDKPluginNotAvailable.registerWithPublisherID( publisherId, handlerName);
     }
 
 	/// <summary>
@@ -182,7 +183,8 @@ public class GANSdkPlugin : MonoBehaviour, IGANSdkEvents {
 	/// </summary>
 	public static void startPrefetch()
     {
-        GANSDKPluginAndroid.startPrefetch();
+        if (Application.platform == RuntimePlatform.Android) GANSDKPluginAndroid.startPrefetch();
+        else GANSDKPluginNotAvailable.startPrefetch();
     }
 
 	/// <summary>
@@ -190,7 +192,8 @@ public class GANSdkPlugin : MonoBehaviour, IGANSdkEvents {
 	/// </summary>
 	public static void playAdvertising()
     {
-        GANSDKPluginAndroid.playAdvertising();
+        if (Application.platform == RuntimePlatform.Android) GANSDKPluginAndroid.playAdvertising();
+        else GANSDKPluginNotAvailable.playAdvertising();
     }
 
     /// <summary>
@@ -198,7 +201,8 @@ public class GANSdkPlugin : MonoBehaviour, IGANSdkEvents {
     /// </summary>
     public static void clearCache()
     {
-        GANSDKPluginAndroid.clearCache();
+        if (Application.platform == RuntimePlatform.Android) GANSDKPluginAndroid.clearCache();
+        else GANSDKPluginNotAvailable.clearCache();
     }
 	
 	/// <summary>
@@ -208,6 +212,7 @@ public class GANSdkPlugin : MonoBehaviour, IGANSdkEvents {
 	/// </summary>
 	/// <param name="enable">If set to <c>true</c> enable.</param>
 	public static void EnableLogging( bool enable ){
-        GANSDKPluginAndroid.EnableLogging(enable);
+        if (Application.platform == RuntimePlatform.Android) GANSDKPluginAndroid.EnableLogging(enable);
+        else GANSDKPluginNotAvailable.EnableLogging(enable);
     }
 }

@@ -1,0 +1,164 @@
+// The start: a short host that does the engine's part and no more. It builds the named scene in code
+// (see the Scenes builders beside this file), then plays it from commands read on standard input.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		if (args.Length == 0)
+		{
+			Console.WriteLine("usage: host ride LEVEL... [--endless] | storyscore | editor");
+			return 1;
+		}
+		string[] levels = args.Skip(1).Where(a => a != "--endless").ToArray();
+		switch (args[0])
+		{
+			case "ride": Scenes.BuildRide(levels, args.Contains("--endless")); break;
+			case "storyscore": Scenes.BuildStoryscore(); break;
+			case "editor": Scenes.BuildEditor(); break;
+			default: Console.WriteLine("unknown scene: " + args[0]); return 1;
+		}
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			try { Execute(line.Trim()); }
+			catch (Exception e) { Console.WriteLine("host: " + line + ": " + (e.InnerException ?? e).Message); }
+		}
+		return 0;
+	}
+
+	static void Execute(string line)
+	{
+		if (line.Length == 0 || line.StartsWith("#")) return;
+		int space = line.IndexOf(' ');
+		string command = space < 0 ? line : line.Substring(0, space);
+		string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+		switch (command)
+		{
+			case "run": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+			case "press": case "release": SetButton(rest, command == "press"); break;
+			case "mouse": MoveMouse(rest); break;
+			case "set": SetPath(rest); break;
+			case "show": ShowPath(rest); break;
+			default: Console.WriteLine("host: unknown command " + command); break;
+		}
+	}
+
+	static void SetButton(string key, bool held)
+	{
+		if (key.StartsWith("mouse", StringComparison.OrdinalIgnoreCase))
+			Engine.SetMouseButton(int.Parse(key.Substring(5)), held);
+		else
+			Engine.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), key, true), held);
+	}
+
+	static void MoveMouse(string rest)
+	{
+		string[] parts = rest.Split(' ');
+		float x, y;
+		if (parts.Length == 2 && float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			&& float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+		{
+			Engine.SetMousePosition(new Vector3(x, y, 0f));
+			return;
+		}
+		GameObject target = GameObject.Find(rest);
+		if (target == null) throw new Exception("no object " + rest);
+		Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
+		Engine.SetMousePosition(new Vector3(screen.x, screen.y, 0f));
+		Console.WriteLine("mouse at " + screen.x.ToString("0", CultureInfo.InvariantCulture) + " " + screen.y.ToString("0", CultureInfo.InvariantCulture));
+	}
+
+	// PATH is Object/Component.member[.member...]; the object's name may hold spaces and slashes.
+	static object Resolve(string path, out string[] members)
+	{
+		int slash = path.LastIndexOf('/', path.IndexOf('.') < 0 ? path.Length - 1 : path.IndexOf('.'));
+		string objectName = path.Substring(0, slash);
+		string[] parts = path.Substring(slash + 1).Split('.');
+		GameObject obj = GameObject.Find(objectName);
+		if (obj == null) throw new Exception("no object " + objectName);
+		members = parts.Skip(1).ToArray();
+		if (parts[0] == "GameObject") return obj;
+		Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(parts[0]) ?? a.GetType("UnityEngine." + parts[0]))
+			.FirstOrDefault(t => t != null);
+		object component = type == null ? null : obj.GetComponent(type);
+		if (component == null) throw new Exception("no component " + parts[0] + " on " + objectName);
+		return component;
+	}
+
+	static MemberInfo Member(Type type, string name)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		for (Type t = type; t != null; t = t.BaseType)
+		{
+			MemberInfo member = (MemberInfo)t.GetField(name, flags) ?? t.GetProperty(name, flags);
+			if (member != null) return member;
+		}
+		throw new Exception("no member " + name + " on " + type.Name);
+	}
+
+	static object Get(object target, string name)
+	{
+		MemberInfo member = Member(target.GetType(), name);
+		return member is FieldInfo field ? field.GetValue(target) : ((PropertyInfo)member).GetValue(target);
+	}
+
+	static void Put(object target, string name, object value)
+	{
+		MemberInfo member = Member(target.GetType(), name);
+		if (member is FieldInfo field) field.SetValue(target, value);
+		else ((PropertyInfo)member).SetValue(target, value);
+	}
+
+	// Sets the last member, writing value-type members back along the way (transform.position.x ...).
+	static object SetChain(object target, string[] members, int index, string value)
+	{
+		MemberInfo member = Member(target.GetType(), members[index]);
+		Type type = member is FieldInfo field ? field.FieldType : ((PropertyInfo)member).PropertyType;
+		object next = index == members.Length - 1 ? Parse(type, value) : SetChain(Get(target, members[index]), members, index + 1, value);
+		Put(target, members[index], next);
+		return target;
+	}
+
+	static object Parse(Type type, string value)
+	{
+		if (type.IsEnum) return Enum.Parse(type, value, true);
+		float[] n = value.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0 && !type.IsPrimitive && type != typeof(string))
+			.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+		if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
+		if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n[2]);
+		if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
+		return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+	}
+
+	static void SetPath(string rest)
+	{
+		int slash = rest.LastIndexOf('/');
+		int space = rest.IndexOf(' ', slash);
+		string[] members;
+		object target = Resolve(rest.Substring(0, space), out members);
+		SetChain(target, members, 0, rest.Substring(space + 1).Trim());
+		ShowPath(rest.Substring(0, space));
+	}
+
+	static void ShowPath(string path)
+	{
+		string[] members;
+		object value = Resolve(path, out members);
+		foreach (string name in members) value = Get(value, name);
+		if (value is System.Collections.IEnumerable list && !(value is string))
+			value = "[" + string.Join(", ", list.Cast<object>().Select(Text)) + "]";
+		Console.WriteLine(path + " = " + Text(value));
+	}
+
+	static string Text(object value)
+	{
+		if (value == null) return "null";
+		return value is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The background hills: a few consecutive terrain parts without colliders.
+/// </summary>
+public class TerrainBackground
+{
+	public TerrainPart[] terrainParts;
+}

@@ -1,0 +1,77 @@
+// Stand-in for the Unity 4 engine's UnityEngine.AnimationState: the play state of one clip on an
+// Animation component.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public class AnimationState
+	{
+		internal AnimationClip stateClip;
+		internal string stateName;
+		internal bool playing;
+		private float stateTime;
+		private float stateSpeed = 1f;
+		private int stateLayer;
+		private WrapMode stateWrapMode;
+
+		internal AnimationState(AnimationClip clip, string name)
+		{
+			stateClip = clip;
+			stateName = name;
+			stateWrapMode = clip.wrapMode;
+		}
+
+		public string name { get { return stateName; } }
+		public AnimationClip clip { get { return stateClip; } }
+		public float length { get { return stateClip != null ? stateClip.length : 0f; } }
+
+		public bool enabled
+		{
+			get { return playing; }
+			set { playing = value; }
+		}
+
+		public float time
+		{
+			get { return stateTime; }
+			set { stateTime = value; }
+		}
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? stateTime / length : 0f; }
+			set { stateTime = value * length; }
+		}
+
+		public float speed
+		{
+			get { return stateSpeed; }
+			set { stateSpeed = value; }
+		}
+
+		public int layer
+		{
+			get { return stateLayer; }
+			set { stateLayer = value; }
+		}
+
+		public WrapMode wrapMode
+		{
+			get { return stateWrapMode; }
+			set { stateWrapMode = value; }
+		}
+
+		internal void Advance(float deltaTime)
+		{
+			stateTime += deltaTime * stateSpeed;
+			if (stateWrapMode == WrapMode.Loop || stateWrapMode == WrapMode.PingPong || stateWrapMode == WrapMode.ClampForever)
+				return;
+			if (stateTime >= length || stateTime < 0f)
+			{
+				playing = false;
+				stateTime = 0f;
+			}
+		}
+	}
+}

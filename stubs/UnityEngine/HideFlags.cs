@@ -1,0 +1,14 @@
+// Stand-in for the Unity 4 engine's UnityEngine.HideFlags (Unity's values; only held).
+namespace UnityEngine
+{
+	[System.Flags]
+	public enum HideFlags
+	{
+		None = 0,
+		HideInHierarchy = 1,
+		HideInInspector = 2,
+		DontSave = 4,
+		NotEditable = 8,
+		HideAndDontSave = 13,
+	}
+}

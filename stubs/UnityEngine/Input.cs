@@ -1,0 +1,84 @@
+// Stand-in for the Unity 4 engine's UnityEngine.Input: Engine sets which keys and mouse buttons are
+// held and where the mouse is; each frame sees the holds as they were at its start, and Get...Down/Up
+// are true only in the first frame a hold (or its end) is seen.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Input
+	{
+		private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> frameHeld = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+		internal static Vector3 mousePos = Vector3.zero;
+
+		public static Vector3 mousePosition { get { return mousePos; } }
+
+		public static bool GetKey(KeyCode key) { return frameHeld.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+
+		public static bool GetMouseButton(int button) { return frameHeld.Contains(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
+
+		// Unity's default input manager: "Jump" is the space bar.
+		public static bool GetButton(string buttonName) { return GetKey(ButtonKey(buttonName)); }
+		public static bool GetButtonDown(string buttonName) { return GetKeyDown(ButtonKey(buttonName)); }
+		public static bool GetButtonUp(string buttonName) { return GetKeyUp(ButtonKey(buttonName)); }
+
+		private static KeyCode ButtonKey(string buttonName)
+		{
+			switch (buttonName)
+			{
+				case "Jump": return KeyCode.Space;
+				case "Fire1": return KeyCode.LeftControl;
+				case "Submit": return KeyCode.Return;
+				case "Cancel": return KeyCode.Escape;
+				default:
+					throw new System.ArgumentException("Input Button " + buttonName + " is not setup.");
+			}
+		}
+
+		internal static void SetKey(KeyCode key, bool isHeld)
+		{
+			if (isHeld)
+				held.Add(key);
+			else
+				held.Remove(key);
+		}
+
+		internal static void SetMouseButton(int button, bool isHeld)
+		{
+			SetKey(KeyCode.Mouse0 + button, isHeld);
+		}
+
+		internal static void BeginFrame()
+		{
+			down.Clear();
+			up.Clear();
+			foreach (KeyCode key in held)
+			{
+				if (!frameHeld.Contains(key))
+					down.Add(key);
+			}
+			foreach (KeyCode key in frameHeld)
+			{
+				if (!held.Contains(key))
+					up.Add(key);
+			}
+			frameHeld.Clear();
+			frameHeld.UnionWith(held);
+		}
+
+		internal static void Reset()
+		{
+			held.Clear();
+			frameHeld.Clear();
+			down.Clear();
+			up.Clear();
+			mousePos = Vector3.zero;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Unity 4 engine's UnityEngine.JointSpring (values held by HingeJoint only).
+namespace UnityEngine
+{
+	public struct JointSpring
+	{
+		public float spring;
+		public float damper;
+		public float targetPosition;
+	}
+}

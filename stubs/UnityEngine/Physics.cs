@@ -1,0 +1,371 @@
+// Stand-in for the Unity 4 engine's UnityEngine.Physics, kept plain: gravity, ray casts against the sphere,
+// box and mesh colliders, and the fixed step (Simulate, called by Engine) that moves the rigidbodies, keeps
+// each moving body's SphereColliders out of the other colliders (no other collision response) and sends
+// OnCollisionEnter/Stay/Exit to both sides.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Physics
+	{
+		public const int IgnoreRaycastLayer = 4;
+		public const int DefaultRaycastLayers = -5;
+		public const int AllLayers = -1;
+
+		// A sphere within this distance of a surface is still touching it (so a resting body stays in contact).
+		internal const float ContactSkin = 0.01f;
+
+		private static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
+		private static readonly int[] s_IgnoredLayers = new int[32];
+		private static List<Pair> s_Touching = new List<Pair>();
+
+		public static Vector3 gravity
+		{
+			get { return s_Gravity; }
+			set { s_Gravity = value; }
+		}
+
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+		{
+			if (ignore)
+			{
+				s_IgnoredLayers[layer1] |= 1 << layer2;
+				s_IgnoredLayers[layer2] |= 1 << layer1;
+			}
+			else
+			{
+				s_IgnoredLayers[layer1] &= ~(1 << layer2);
+				s_IgnoredLayers[layer2] &= ~(1 << layer1);
+			}
+		}
+
+		public static void IgnoreLayerCollision(int layer1, int layer2)
+		{
+			IgnoreLayerCollision(layer1, layer2, true);
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+		{
+			return (s_IgnoredLayers[layer1] & (1 << layer2)) != 0;
+		}
+
+		// Back to the start state (Engine.Reset).
+		internal static void Reset()
+		{
+			s_Gravity = new Vector3(0f, -9.81f, 0f);
+			Array.Clear(s_IgnoredLayers, 0, s_IgnoredLayers.Length);
+			s_Touching = new List<Pair>();
+		}
+
+		#region Raycast
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			hitInfo = new RaycastHit();
+			bool found = false;
+			float best = distance;
+			foreach (Collider c in ActiveColliders())
+			{
+				if ((layerMask & (1 << c.gameObject.layer)) == 0)
+					continue;
+				RaycastHit hit;
+				if (c.RaycastShape(ray, best, out hit) && (!found || hit.m_Distance < best))
+				{
+					hit.m_Collider = c;
+					hitInfo = hit;
+					best = hit.m_Distance;
+					found = true;
+				}
+			}
+			return found;
+		}
+
+		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			RaycastHit hit;
+			return Raycast(ray, out hit, distance, layerMask);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			RaycastHit hit;
+			return Raycast(new Ray(origin, direction), out hit, distance, layerMask);
+		}
+
+		#endregion
+
+		private static List<Collider> ActiveColliders()
+		{
+			Object[] found = Object.FindObjectsOfType(typeof(Collider));
+			List<Collider> list = new List<Collider>(found.Length);
+			foreach (Object o in found)
+			{
+				Collider c = o as Collider;
+				if (c != null && c.enabled)
+					list.Add(c);
+			}
+			return list;
+		}
+
+		private static bool IsDynamic(Rigidbody body, Dictionary<Rigidbody, HingeJoint> held)
+		{
+			return body != null && !body.isKinematic && !held.ContainsKey(body);
+		}
+
+		#region Simulate
+
+		// One fixed step: joints take their offsets, free bodies move, moving spheres are kept out of the other
+		// colliders, jointed bodies follow, then the collision messages go out.
+		internal static void Simulate(float dt)
+		{
+			Dictionary<Rigidbody, HingeJoint> held = new Dictionary<Rigidbody, HingeJoint>();
+			foreach (Object o in Object.FindObjectsOfType(typeof(HingeJoint)))
+			{
+				HingeJoint joint = (HingeJoint)o;
+				Rigidbody body = joint.gameObject.GetComponent<Rigidbody>();
+				if (body == null || held.ContainsKey(body))
+					continue;
+				held[body] = joint;
+				RecordJointOffset(joint, body);
+			}
+
+			Object[] bodies = Object.FindObjectsOfType(typeof(Rigidbody));
+			foreach (Object o in bodies)
+				Integrate((Rigidbody)o, dt, held);
+
+			List<Pair> touching = new List<Pair>();
+			List<Collider> colliders = ActiveColliders();
+			List<Rigidbody> attached = new List<Rigidbody>(colliders.Count);
+			foreach (Collider c in colliders)
+				attached.Add(c.attachedRigidbody);
+			for (int i = 0; i < colliders.Count; i++)
+			{
+				SphereCollider sphere = colliders[i] as SphereCollider;
+				if (sphere != null && !sphere.isTrigger && IsDynamic(attached[i], held))
+					KeepOut(sphere, attached[i], colliders, attached, held, touching);
+			}
+
+			HashSet<Rigidbody> followed = new HashSet<Rigidbody>();
+			foreach (KeyValuePair<Rigidbody, HingeJoint> entry in held)
+				Follow(entry.Key, held, followed, new HashSet<Rigidbody>());
+
+			SendMessages(touching);
+		}
+
+		private static void RecordJointOffset(HingeJoint joint, Rigidbody body)
+		{
+			Transform t = body.transform;
+			Rigidbody to = joint.connectedBody;
+			bool moved = !joint.hasOffset || !ReferenceEquals(joint.offsetBody, to) || t.position != joint.lastPosition || t.rotation != joint.lastRotation;
+			if (!moved)
+				return;
+			joint.hasOffset = true;
+			joint.offsetBody = to;
+			if (to != null)
+			{
+				Quaternion inverse = Quaternion.Inverse(to.transform.rotation);
+				joint.offsetPosition = inverse * (t.position - to.transform.position);
+				joint.offsetRotation = inverse * t.rotation;
+			}
+			else
+			{
+				joint.offsetPosition = t.position;
+				joint.offsetRotation = t.rotation;
+			}
+		}
+
+		private static void Integrate(Rigidbody body, float dt, Dictionary<Rigidbody, HingeJoint> held)
+		{
+			Vector3 acceleration = body.pendingAcceleration;
+			Vector3 angularAcceleration = body.pendingAngularAcceleration;
+			body.pendingAcceleration = Vector3.zero;
+			body.pendingAngularAcceleration = Vector3.zero;
+			bool hasMove = body.hasPendingMove;
+			body.hasPendingMove = false;
+			if (held.ContainsKey(body))
+				return;
+			Transform t = body.transform;
+			if (hasMove)
+				t.position = body.pendingMove;
+			if (body.isKinematic || body.IsSleeping())
+				return;
+
+			RigidbodyConstraints frozen = body.constraints;
+			Vector3 v = body.velocity;
+			if (body.useGravity)
+				v += s_Gravity * dt;
+			v += acceleration * dt;
+			v *= 1f / (1f + body.drag * dt);
+			if ((frozen & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+			if ((frozen & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+			if ((frozen & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+			body.SetVelocityInternal(v);
+			if (v.sqrMagnitude > 0f)
+				t.position = t.position + v * dt;
+
+			Vector3 w = body.angularVelocity + angularAcceleration * dt;
+			w *= 1f / (1f + body.angularDrag * dt);
+			if ((frozen & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
+			if ((frozen & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
+			if ((frozen & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
+			body.SetAngularVelocityInternal(w);
+			float speed = w.magnitude;
+			if (speed > 0f)
+				t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, w / speed) * t.rotation;
+		}
+
+		private static void KeepOut(SphereCollider sphere, Rigidbody body, List<Collider> colliders, List<Rigidbody> attached, Dictionary<Rigidbody, HingeJoint> held, List<Pair> touching)
+		{
+			SphereContact contact = new SphereContact();
+			contact.center = sphere.WorldCenter;
+			contact.radius = sphere.WorldRadius;
+			contact.skin = ContactSkin;
+			contact.velocity = body.velocity;
+			contact.constraints = body.constraints;
+			Vector3 startCenter = contact.center;
+			Vector3 velocityBefore = body.velocity;
+			int layer = sphere.gameObject.layer;
+			HingeJoint ownJoint;
+			held.TryGetValue(body, out ownJoint);
+
+			for (int i = 0; i < colliders.Count; i++)
+			{
+				Collider other = colliders[i];
+				Rigidbody otherBody = attached[i];
+				if (ReferenceEquals(other, sphere) || other.isTrigger || (otherBody != null && ReferenceEquals(otherBody, body)))
+					continue;
+				if (GetIgnoreLayerCollision(layer, other.gameObject.layer))
+					continue;
+				HingeJoint otherJoint;
+				if (otherBody != null && held.TryGetValue(otherBody, out otherJoint) && otherJoint.connectedBody == body)
+					continue;
+				if (ownJoint != null && otherBody != null && ownJoint.connectedBody == otherBody)
+					continue;
+
+				contact.touching = false;
+				contact.points.Clear();
+				other.CollideSphere(contact);
+				if (!contact.touching)
+					continue;
+				Pair pair = new Pair();
+				pair.a = sphere;
+				pair.b = other;
+				pair.bodyA = body;
+				pair.bodyB = otherBody;
+				pair.velocityA = velocityBefore;
+				pair.velocityB = otherBody != null ? otherBody.velocity : Vector3.zero;
+				pair.points = contact.points.ToArray();
+				if (!touching.Exists(p => p.SameAs(pair)))
+					touching.Add(pair);
+			}
+
+			Vector3 delta = contact.center - startCenter;
+			if (delta.sqrMagnitude > 0f)
+				body.transform.position = body.transform.position + delta;
+			body.SetVelocityInternal(contact.velocity);
+		}
+
+		// Puts a jointed body at its offset from the connected body (which is placed first when jointed too).
+		private static void Follow(Rigidbody body, Dictionary<Rigidbody, HingeJoint> held, HashSet<Rigidbody> followed, HashSet<Rigidbody> visiting)
+		{
+			if (followed.Contains(body) || !visiting.Add(body))
+				return;
+			HingeJoint joint = held[body];
+			Rigidbody to = joint.connectedBody;
+			Transform t = body.transform;
+			if (to != null)
+			{
+				if (held.ContainsKey(to))
+					Follow(to, held, followed, visiting);
+				Quaternion r = to.transform.rotation;
+				t.position = to.transform.position + r * joint.offsetPosition;
+				t.rotation = r * joint.offsetRotation;
+				body.SetVelocityInternal(to.velocity);
+			}
+			else if (joint.hasOffset)
+			{
+				t.position = joint.offsetPosition;
+				t.rotation = joint.offsetRotation;
+				body.SetVelocityInternal(Vector3.zero);
+			}
+			joint.lastPosition = t.position;
+			joint.lastRotation = t.rotation;
+			followed.Add(body);
+		}
+
+		#endregion
+
+		#region Collision messages
+
+		private class Pair
+		{
+			internal Collider a;
+			internal Collider b;
+			internal Rigidbody bodyA;
+			internal Rigidbody bodyB;
+			internal Vector3 velocityA;
+			internal Vector3 velocityB;
+			internal ContactPoint[] points;
+
+			internal bool SameAs(Pair other)
+			{
+				return (ReferenceEquals(a, other.a) && ReferenceEquals(b, other.b)) || (ReferenceEquals(a, other.b) && ReferenceEquals(b, other.a));
+			}
+		}
+
+		private static void SendMessages(List<Pair> touching)
+		{
+			List<Pair> previous = s_Touching;
+			s_Touching = touching;
+			foreach (Pair pair in touching)
+			{
+				bool stays = previous.Exists(p => p.SameAs(pair));
+				Send(pair, stays ? "OnCollisionStay" : "OnCollisionEnter");
+			}
+			foreach (Pair pair in previous)
+			{
+				if (!touching.Exists(p => p.SameAs(pair)))
+					Send(pair, "OnCollisionExit");
+			}
+		}
+
+		private static void Send(Pair pair, string message)
+		{
+			SendSide(pair.a, pair.bodyA, pair.b, pair.bodyB, pair.velocityA, pair.velocityB, pair.points, false, message);
+			SendSide(pair.b, pair.bodyB, pair.a, pair.bodyA, pair.velocityB, pair.velocityA, pair.points, true, message);
+		}
+
+		// To the collider's object, and to its rigidbody's object when that is another one.
+		private static void SendSide(Collider self, Rigidbody selfBody, Collider other, Rigidbody otherBody, Vector3 selfVelocity, Vector3 otherVelocity, ContactPoint[] points, bool swap, string message)
+		{
+			if (self == null || self.gameObject == null || !self.gameObject.activeInHierarchy)
+				return;
+			Collision collision = new Collision();
+			collision.m_Collider = other;
+			collision.m_Rigidbody = otherBody;
+			collision.m_RelativeVelocity = otherVelocity - selfVelocity;
+			collision.m_Contacts = new ContactPoint[points.Length];
+			for (int i = 0; i < points.Length; i++)
+			{
+				ContactPoint cp = points[i];
+				cp.m_ThisCollider = self;
+				cp.m_OtherCollider = other;
+				if (swap)
+					cp.m_Normal = -cp.m_Normal;
+				collision.m_Contacts[i] = cp;
+			}
+			GameObject target = self.gameObject;
+			target.SendMessage(message, collision, SendMessageOptions.DontRequireReceiver);
+			if (selfBody != null && selfBody.gameObject != null && !ReferenceEquals(selfBody.gameObject, target) && selfBody.gameObject.activeInHierarchy)
+				selfBody.gameObject.SendMessage(message, collision, SendMessageOptions.DontRequireReceiver);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,275 @@
+// Stand-in for the Unity 4 engine's UnityEngine.Transform: the local pose and the parent/children
+// tree; world values are worked out from the parent chain.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		private Vector3 localPos = Vector3.zero;
+		private Quaternion localRot = Quaternion.identity;
+		private Vector3 localScl = Vector3.one;
+		[NonSerialized] private Transform parentTransform;
+		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
+
+		public Vector3 localPosition
+		{
+			get { return localPos; }
+			set { localPos = value; }
+		}
+
+		public Quaternion localRotation
+		{
+			get { return localRot; }
+			set { localRot = value; }
+		}
+
+		public Vector3 localScale
+		{
+			get { return localScl; }
+			set { localScl = value; }
+		}
+
+		public Vector3 position
+		{
+			get { return parentTransform == null ? localPos : parentTransform.TransformPoint(localPos); }
+			set { localPos = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
+			set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return localRot.eulerAngles; }
+			set { localRot = Quaternion.Euler(value); }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+		}
+
+		public Vector3 forward
+		{
+			get { return rotation * Vector3.forward; }
+			set { rotation = Quaternion.LookRotation(value); }
+		}
+
+		// Assigning the parent keeps the world pose, as in Unity.
+		public Transform parent
+		{
+			get { return parentTransform; }
+			set { SetParent(value, true); }
+		}
+
+		public Transform root
+		{
+			get
+			{
+				Transform t = this;
+				while (t.parentTransform != null)
+					t = t.parentTransform;
+				return t;
+			}
+		}
+
+		public void SetParent(Transform newParent)
+		{
+			SetParent(newParent, true);
+		}
+
+		public void SetParent(Transform newParent, bool worldPositionStays)
+		{
+			if (newParent == parentTransform)
+				return;
+			for (Transform t = newParent; t != null; t = t.parentTransform)
+			{
+				if (t == this)
+				{
+					Debug.LogError("Cannot make a transform its own descendant");
+					return;
+				}
+			}
+			Vector3 worldPos = position;
+			Quaternion worldRot = rotation;
+			Vector3 worldScale = lossyScale;
+			bool wasActive = owner.activeInHierarchy;
+			if (parentTransform != null)
+				parentTransform.children.Remove(this);
+			parentTransform = newParent;
+			if (newParent != null)
+				newParent.children.Add(this);
+			if (worldPositionStays)
+			{
+				position = worldPos;
+				rotation = worldRot;
+				if (newParent != null)
+				{
+					Vector3 ps = newParent.lossyScale;
+					localScl = new Vector3(Div(worldScale.x, ps.x), Div(worldScale.y, ps.y), Div(worldScale.z, ps.z));
+				}
+				else
+					localScl = worldScale;
+			}
+			Engine.ActivationChanged(owner, wasActive);
+		}
+
+		internal void AttachRaw(Transform newParent)
+		{
+			parentTransform = newParent;
+			newParent.children.Add(this);
+		}
+
+		internal void DetachForDestroy()
+		{
+			if (parentTransform != null)
+				parentTransform.children.Remove(this);
+			parentTransform = null;
+		}
+
+		private static float Div(float a, float b)
+		{
+			return b == 0f ? 0f : a / b;
+		}
+
+		public int childCount { get { return children.Count; } }
+
+		public int GetChildCount() { return children.Count; }
+
+		public Transform GetChild(int index) { return children[index]; }
+
+		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+
+		public bool IsChildOf(Transform other)
+		{
+			for (Transform t = this; t != null; t = t.parentTransform)
+			{
+				if (t == other)
+					return true;
+			}
+			return false;
+		}
+
+		// A child by name, or a path of names separated by '/'.
+		public Transform Find(string name)
+		{
+			Transform current = this;
+			foreach (string part in name.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform child in current.children)
+				{
+					if (child.name == part)
+					{
+						next = child;
+						break;
+					}
+				}
+				if (next == null)
+					return null;
+				current = next;
+			}
+			return current;
+		}
+
+		public Transform FindChild(string name) { return Find(name); }
+
+		public Vector3 TransformPoint(Vector3 point)
+		{
+			Vector3 p = localPos + localRot * Vector3.Scale(localScl, point);
+			return parentTransform == null ? p : parentTransform.TransformPoint(p);
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+
+		public Vector3 InverseTransformPoint(Vector3 point)
+		{
+			Vector3 p = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
+			p = Quaternion.Inverse(localRot) * (p - localPos);
+			return new Vector3(Div(p.x, localScl.x), Div(p.y, localScl.y), Div(p.z, localScl.z));
+		}
+
+		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
+
+		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+
+		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
+
+		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
+
+		public Matrix4x4 localToWorldMatrix
+		{
+			get
+			{
+				Matrix4x4 local = Matrix4x4.TRS(localPos, localRot, localScl);
+				return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
+			}
+		}
+
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get { return localToWorldMatrix.inverse; }
+		}
+
+		// Unity's default space is Space.Self.
+		public void Translate(Vector3 translation)
+		{
+			position = position + TransformDirection(translation);
+		}
+
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+
+		public void Rotate(Vector3 eulerAngles)
+		{
+			localRot = localRot * Quaternion.Euler(eulerAngles);
+		}
+
+		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
+
+		public void Rotate(Vector3 axis, float angle)
+		{
+			localRot = localRot * Quaternion.AngleAxis(angle, axis);
+		}
+
+		public void LookAt(Vector3 worldPosition)
+		{
+			LookAt(worldPosition, Vector3.up);
+		}
+
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 direction = worldPosition - position;
+			if (direction.sqrMagnitude > 0f)
+				rotation = Quaternion.LookRotation(direction, worldUp);
+		}
+
+		public void LookAt(Transform target)
+		{
+			LookAt(target.position, Vector3.up);
+		}
+	}
+}
