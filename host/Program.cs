@@ -12,10 +12,11 @@ public static class Program
 	{
 		if (args.Length == 0)
 		{
-			Console.WriteLine("usage: host ride LEVEL... [--endless] | storyscore | editor");
+			Console.WriteLine("usage: host ride LEVEL... [--endless] | storyscore | editor  [--android]");
 			return 1;
 		}
-		string[] levels = args.Skip(1).Where(a => a != "--endless").ToArray();
+		string[] levels = args.Skip(1).Where(a => !a.StartsWith("--")).ToArray();
+		if (args.Contains("--android")) Engine.SetPlatform(RuntimePlatform.Android);
 		switch (args[0])
 		{
 			case "ride": Scenes.BuildRide(levels, args.Contains("--endless")); break;
@@ -104,6 +105,8 @@ public static class Program
 
 	static object Get(object target, string name)
 	{
+		int index;
+		if (int.TryParse(name, out index)) return ((System.Collections.IList)target)[index];
 		MemberInfo member = Member(target.GetType(), name);
 		return member is FieldInfo field ? field.GetValue(target) : ((PropertyInfo)member).GetValue(target);
 	}
@@ -118,10 +121,19 @@ public static class Program
 	// Sets the last member, writing value-type members back along the way (transform.position.x ...).
 	static object SetChain(object target, string[] members, int index, string value)
 	{
+		int item;
+		if (int.TryParse(members[index], out item))
+		{
+			System.Collections.IList list = (System.Collections.IList)target;
+			list[item] = index == members.Length - 1 ? Parse(list[item].GetType(), value) : SetChain(list[item], members, index + 1, value);
+			return target;
+		}
 		MemberInfo member = Member(target.GetType(), members[index]);
 		Type type = member is FieldInfo field ? field.FieldType : ((PropertyInfo)member).PropertyType;
-		object next = index == members.Length - 1 ? Parse(type, value) : SetChain(Get(target, members[index]), members, index + 1, value);
-		Put(target, members[index], next);
+		if (index < members.Length - 1 && !type.IsValueType)
+			SetChain(Get(target, members[index]), members, index + 1, value);
+		else
+			Put(target, members[index], index == members.Length - 1 ? Parse(type, value) : SetChain(Get(target, members[index]), members, index + 1, value));
 		return target;
 	}
 

@@ -23,10 +23,9 @@ public class Billboard : MonoBehaviour
 	private Material lastFrameMaterial;
 	private Projection lastFrameProjection = Projection.orthographic;
 	/// <summary>
-	/// Starts at (0,0) so a TopLeft pivot on a fresh mesh is never written; the default mesh
-	/// already spans 0..1 upward, which differs from the TopLeft layout.
+	/// Starts outside every pivot, so the first UpdatePivot always shapes the default mesh.
 	/// </summary>
-	private Vector2 lastFramePivot = Vector3.zero;
+	private Vector2 lastFramePivot = new Vector2(-1.0f, -1.0f);
 	/// <summary>
 	/// Black here forces the first UpdateColor to write vertex colours unless the chosen colour is
 	/// itself black.

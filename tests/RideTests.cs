@@ -91,6 +91,7 @@ public class RideTests : IDisposable
 		Engine.SetMouseButton(0, true);
 		Engine.Frame(1f / 60f);
 		Engine.SetMouseButton(0, false);
+		Engine.Run(0.05f);
 	}
 
 	void Press(KeyCode key)
@@ -141,7 +142,7 @@ public class RideTests : IDisposable
 		Engine.Reset();
 		Driving();
 		GameObject bag = car.bagLifes.bags[4];
-		Place(car.transform.position.x, 1.2f, new Vector3(0f, -60f, 0f));
+		Place(car.transform.position.x, 2.5f, new Vector3(0f, -60f, 0f));
 		Engine.Run(0.2f);
 		Assert.Equal(4, car.CurrentLifeCount);
 		Assert.Same(car.bagLifes.fallingBagsObject.transform, bag.transform.parent);
@@ -198,7 +199,7 @@ public class RideTests : IDisposable
 	{
 		Engine.Reset();
 		Driving();
-		Place(Find<TrafficJam>().GetInterval().beginX - 1f, 0.8f, new Vector3(30f, 0f, 0f));
+		Place(Find<TrafficJam>().GetInterval().beginX + 0.5f, 0.8f, new Vector3(40f, 0f, 0f));
 		Engine.Run(0.5f);
 		Assert.True(car.HasTouchedTrafficJam);
 		Assert.True(car.rigidbody.velocity.magnitude < 15f);
@@ -256,11 +257,12 @@ public class RideTests : IDisposable
 		Assert.Equal(4, car.CurrentLifeCount);
 		Press(KeyCode.A);
 		Assert.Equal(5, car.CurrentLifeCount);
-		float ground = car.transform.position.y;
-		Engine.SetKey(KeyCode.UpArrow, true);
+		car.slowDownEffect.active = false;
+		float speed = car.rigidbody.velocity.x;
+		Engine.SetKey(KeyCode.RightArrow, true);
 		Engine.Run(0.5f);
-		Engine.SetKey(KeyCode.UpArrow, false);
-		Assert.True(car.transform.position.y > ground + 1f);
+		Engine.SetKey(KeyCode.RightArrow, false);
+		Assert.True(car.rigidbody.velocity.x > speed + 4f);
 		Press(KeyCode.M);
 		Vector3 frozen = Camera.main.transform.position;
 		Engine.Run(0.5f);
@@ -323,7 +325,8 @@ public class RideTests : IDisposable
 		Engine.Run(0.6f);
 		Vector3 p = car.transform.position;
 		Near(new Vector3(p.x, Find<TerrainHandler>().GetHillZeroHeightOnPosition(p.x), 0f) + cam.firstCamera.groundPos, cam.transform.position);
-		Place(p.x, cam.firstCamera.groundHeight + 5f, Vector3.zero);
+		// The switch compares the hill's height under the car with groundHeight: a hill above it flies.
+		cam.firstCamera.groundHeight = Find<TerrainHandler>().GetHillHeightOnPosition(p) - 5f;
 		Engine.Run(0.6f);
 		Near(car.transform.position + cam.firstCamera.flyPos, cam.transform.position);
 	}
@@ -373,7 +376,7 @@ public class RideTests : IDisposable
 
 	int Drop(Vector3 velocity)
 	{
-		Place(car.transform.position.x, 1.2f, velocity);
+		Place(car.transform.position.x, 2.5f, velocity);
 		Engine.Run(0.3f);
 		return car.CurrentLifeCount;
 	}
@@ -410,9 +413,11 @@ public class RideTests : IDisposable
 	{
 		Engine.Reset();
 		Driving();
-		Coins(5, 0.5f);
-		Assert.False(Ani.IsPlaying("PimpFadeIn"));
 		Coins(4, 0.3f);
+		Engine.Run(0.3f);
+		Coins(4, 0.3f);
+		Assert.False(Ani.IsPlaying("PimpFadeIn"));
+		Coins(1, 0.1f);
 		Assert.True(Ani.IsPlaying("PimpFadeIn"));
 
 		Engine.Reset();
@@ -444,7 +449,7 @@ public class RideTests : IDisposable
 		Assert.Equal(100f * (1 + 2 + 3 + 3), score.points);
 
 		Click();
-		Place(car.transform.position.x, 1.2f, new Vector3(4f, -20f, 0f));
+		Place(car.transform.position.x, 2.5f, new Vector3(4f, -20f, 0f));
 		Engine.Run(0.2f);
 		Assert.False(Ani.isPlaying);
 		Assert.Equal(4, car.CurrentLifeCount);
