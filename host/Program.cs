@@ -76,8 +76,14 @@ public static class Program
 	}
 
 	// PATH is Object/Component.member[.member...]; the object's name may hold spaces and slashes.
+	// A PATH without a slash, Class.member[...], names a static member.
 	static object Resolve(string path, out string[] members)
 	{
+		if (path.IndexOf('/') < 0)
+		{
+			members = path.Split('.').Skip(1).ToArray();
+			return FindType(path.Split('.')[0]);
+		}
 		int slash = path.LastIndexOf('/', path.IndexOf('.') < 0 ? path.Length - 1 : path.IndexOf('.'));
 		string objectName = path.Substring(0, slash);
 		string[] parts = path.Substring(slash + 1).Split('.');
@@ -85,11 +91,16 @@ public static class Program
 		if (obj == null) throw new Exception("no object " + objectName);
 		members = parts.Skip(1).ToArray();
 		if (parts[0] == "GameObject") return obj;
-		Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(parts[0]) ?? a.GetType("UnityEngine." + parts[0]))
-			.FirstOrDefault(t => t != null);
+		Type type = FindType(parts[0]);
 		object component = type == null ? null : obj.GetComponent(type);
 		if (component == null) throw new Exception("no component " + parts[0] + " on " + objectName);
 		return component;
+	}
+
+	static Type FindType(string name)
+	{
+		return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name))
+			.FirstOrDefault(t => t != null);
 	}
 
 	static MemberInfo Member(Type type, string name)
@@ -107,15 +118,17 @@ public static class Program
 	{
 		int index;
 		if (int.TryParse(name, out index)) return ((System.Collections.IList)target)[index];
-		MemberInfo member = Member(target.GetType(), name);
-		return member is FieldInfo field ? field.GetValue(target) : ((PropertyInfo)member).GetValue(target);
+		MemberInfo member = Member(target as Type ?? target.GetType(), name);
+		object instance = target is Type ? null : target;
+		return member is FieldInfo field ? field.GetValue(instance) : ((PropertyInfo)member).GetValue(instance);
 	}
 
 	static void Put(object target, string name, object value)
 	{
-		MemberInfo member = Member(target.GetType(), name);
-		if (member is FieldInfo field) field.SetValue(target, value);
-		else ((PropertyInfo)member).SetValue(target, value);
+		MemberInfo member = Member(target as Type ?? target.GetType(), name);
+		object instance = target is Type ? null : target;
+		if (member is FieldInfo field) field.SetValue(instance, value);
+		else ((PropertyInfo)member).SetValue(instance, value);
 	}
 
 	// Sets the last member, writing value-type members back along the way (transform.position.x ...).
@@ -128,7 +141,7 @@ public static class Program
 			list[item] = index == members.Length - 1 ? Parse(list[item].GetType(), value) : SetChain(list[item], members, index + 1, value);
 			return target;
 		}
-		MemberInfo member = Member(target.GetType(), members[index]);
+		MemberInfo member = Member(target as Type ?? target.GetType(), members[index]);
 		Type type = member is FieldInfo field ? field.FieldType : ((PropertyInfo)member).PropertyType;
 		if (index < members.Length - 1 && !type.IsValueType)
 			SetChain(Get(target, members[index]), members, index + 1, value);
@@ -150,8 +163,7 @@ public static class Program
 
 	static void SetPath(string rest)
 	{
-		int slash = rest.LastIndexOf('/');
-		int space = rest.IndexOf(' ', slash);
+		int space = rest.IndexOf(' ', Math.Max(0, rest.LastIndexOf('/')));
 		string[] members;
 		object target = Resolve(rest.Substring(0, space), out members);
 		SetChain(target, members, 0, rest.Substring(space + 1).Trim());

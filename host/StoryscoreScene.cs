@@ -16,6 +16,9 @@ public static partial class Scenes
 		{
 			soundsCollection.clips[i] = new AudioClip { name = soundNames[i], length = 1.0f };
 		}
+		soundsCollection.nitroClip = new AudioClip { name = "NitroLoop", length = 2.0f };
+		soundsCollection.nitroSource = Global.CreateEmptyGameObject(sounds, "NitroSound").AddComponent<AudioSource>();
+		soundsCollection.nitroSource.volume = 0.0f;
 
 		GameObject screen = new GameObject("Storyscore");
 		StoryscoreAssigner assigner = screen.AddComponent<StoryscoreAssigner>();

@@ -9,13 +9,18 @@ public class HUD_Tabmenu : MonoBehaviour
 	public GameObject[] pages;
 
 	/// <summary>
-	/// Shows the menu at page index; every other page is hidden.
+	/// Shows the menu (its buttons) at page index; every other page is hidden.
 	/// </summary>
 	public void ActivateMenupoint(int index)
 	{
+		gameObject.SetActiveRecursively(true);
+
 		for (int i = 0; i < pages.Length; i++)
 		{
-			pages[i].SetActiveRecursively(i == index);
+			if (i != index)
+			{
+				pages[i].SetActiveRecursively(false);
+			}
 		}
 	}
 

@@ -50,7 +50,7 @@ public class SoundsCollection : MonoBehaviour
 
 	public void StartNitroSound(float fadeTime)
 	{
-		if (nitroTargetVolume <= 0.0f)
+		if (nitroSource.isPlaying == false)
 		{
 			nitroSource.clip = nitroClip;
 			nitroSource.loop = true;
@@ -69,7 +69,7 @@ public class SoundsCollection : MonoBehaviour
 	private void FadeNitroTo(float volume, float fadeTime)
 	{
 		nitroTargetVolume = volume;
-		nitroFadeSpeed = fadeTime > 0.0f ? nitroVolume / fadeTime : float.MaxValue;
+		nitroFadeSpeed = nitroVolume / fadeTime;
 	}
 
 	void Update()
