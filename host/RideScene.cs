@@ -197,6 +197,7 @@ public static partial class Scenes
 		clouds.AddComponent<ParticleSystem>();
 		Global.CreateEmptyGameObject(clouds, "FarClouds").AddComponent<ParticleSystem>();
 
+		new GameObject("GANSdkPlugin").AddComponent<GANSdkPlugin>();
 		new GameObject("IndestructibleDominatingGameObject").AddComponent<IndestructibleDominatingGameObject>();
 
 		// ---- the scenario

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The fuel gauge: full at a level's start, it empties over the level's total time while counting
-/// and tells the ScenarioHandler once when it is empty. Fades with the Animation clips on its object.
+/// and tells the ScenarioHandler when it is empty, once a level. Fades with the Animation clips on its object.
 /// </summary>
 public class FuelIndicator : MonoBehaviour
 {
@@ -16,15 +16,14 @@ public class FuelIndicator : MonoBehaviour
 
 	void Update()
 	{
-		if (isCounting == false || timeOverWasReported)
+		if (isCounting == false)
 		{
 			return;
 		}
 
-		fillAmount -= Time.deltaTime / totalTime;
-		if (fillAmount <= 0f)
+		fillAmount = Mathf.Max(fillAmount - Time.deltaTime / totalTime, 0f);
+		if (fillAmount <= 0f && timeOverWasReported == false)
 		{
-			fillAmount = 0f;
 			timeOverWasReported = true;
 
 			ScenarioHandler scenarioHandler = FindObjectOfType(typeof(ScenarioHandler)) as ScenarioHandler;
