@@ -146,19 +146,7 @@ public static partial class Scenes
 		backgroundHandler.characterController = controller;
 		characterCamera.terrainBackgroundHandler = backgroundHandler;
 
-		// ---- sounds: a blank clip named after each SoundType, and the nitro loop
-		GameObject sounds = new GameObject("Sounds");
-		SoundsCollection soundsCollection = sounds.AddComponent<SoundsCollection>();
-		soundsCollection.fxSource = sounds.AddComponent<AudioSource>();
-		string[] soundNames = System.Enum.GetNames(typeof(SoundsCollection.SoundType));
-		soundsCollection.clips = new AudioClip[soundNames.Length];
-		for (int i = 0; i < soundNames.Length; i++)
-		{
-			soundsCollection.clips[i] = new AudioClip { name = soundNames[i], length = 1.0f };
-		}
-		soundsCollection.nitroClip = new AudioClip { name = "NitroLoop", length = 2.0f };
-		soundsCollection.nitroSource = Global.CreateEmptyGameObject(sounds, "NitroSound").AddComponent<AudioSource>();
-		soundsCollection.nitroSource.volume = 0.0f;
+		AddSounds();
 
 		// ---- pause menu: the panel stays active (the car finds it by name), its buttons and pages
 		// show on pause
@@ -255,5 +243,22 @@ public static partial class Scenes
 		jamCollider.isTrigger = true;
 
 		prefab.SetActiveRecursively(false);
+	}
+
+	// The sounds: a blank clip named after each SoundType, and the nitro loop.
+	static void AddSounds()
+	{
+		GameObject sounds = new GameObject("Sounds");
+		SoundsCollection soundsCollection = sounds.AddComponent<SoundsCollection>();
+		soundsCollection.fxSource = sounds.AddComponent<AudioSource>();
+		string[] soundNames = System.Enum.GetNames(typeof(SoundsCollection.SoundType));
+		soundsCollection.clips = new AudioClip[soundNames.Length];
+		for (int i = 0; i < soundNames.Length; i++)
+		{
+			soundsCollection.clips[i] = new AudioClip { name = soundNames[i], length = 1.0f };
+		}
+		soundsCollection.nitroClip = new AudioClip { name = "NitroLoop", length = 2.0f };
+		soundsCollection.nitroSource = Global.CreateEmptyGameObject(sounds, "NitroSound").AddComponent<AudioSource>();
+		soundsCollection.nitroSource.volume = 0.0f;
 	}
 }

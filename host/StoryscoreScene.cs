@@ -7,18 +7,8 @@ public static partial class Scenes
 {
 	public static void BuildStoryscore()
 	{
-		GameObject sounds = new GameObject("Sounds");
-		SoundsCollection soundsCollection = sounds.AddComponent<SoundsCollection>();
-		soundsCollection.fxSource = sounds.AddComponent<AudioSource>();
-		string[] soundNames = System.Enum.GetNames(typeof(SoundsCollection.SoundType));
-		soundsCollection.clips = new AudioClip[soundNames.Length];
-		for (int i = 0; i < soundNames.Length; i++)
-		{
-			soundsCollection.clips[i] = new AudioClip { name = soundNames[i], length = 1.0f };
-		}
-		soundsCollection.nitroClip = new AudioClip { name = "NitroLoop", length = 2.0f };
-		soundsCollection.nitroSource = Global.CreateEmptyGameObject(sounds, "NitroSound").AddComponent<AudioSource>();
-		soundsCollection.nitroSource.volume = 0.0f;
+		AddSounds();
+
 
 		GameObject screen = new GameObject("Storyscore");
 		StoryscoreAssigner assigner = screen.AddComponent<StoryscoreAssigner>();

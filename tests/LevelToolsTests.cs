@@ -2,10 +2,10 @@
 // frames), then the rules the jobs rest on.
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Xml;
 using UnityEngine;
 using Xunit;
+using static TempWorld;
 
 public class LevelToolsTests
 {
@@ -18,52 +18,10 @@ public class LevelToolsTests
 		return Find<LevelExporter>();
 	}
 
-	static T Find<T>() where T : UnityEngine.Object
-	{
-		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-	}
-
 	static Vector3 World(TerrainPart part, int point)
 	{
 		Surfacepoint s = part.terrainInfo.surfacepoints[point];
 		return part.terrainInfo.startPosition + new Vector3(s.point.x, s.point.y, 0f);
-	}
-
-	// A temp dir as cwd holding Assets/Resources with the shipped level files; the cwd comes back on Dispose.
-	sealed class TempResources : IDisposable
-	{
-		readonly string oldCwd = Directory.GetCurrentDirectory();
-		readonly string dir = Path.Combine(Path.GetTempPath(), "leveltools-" + Guid.NewGuid().ToString("N"));
-
-		public TempResources()
-		{
-			string resources = Path.Combine(dir, "Assets", "Resources");
-			Directory.CreateDirectory(resources);
-			foreach (string file in Directory.GetFiles(ShippedResources(), "*.xml"))
-				File.Copy(file, Path.Combine(resources, Path.GetFileName(file)));
-			Directory.SetCurrentDirectory(dir);
-		}
-
-		public XmlDocument Read(string name)
-		{
-			XmlDocument doc = new XmlDocument();
-			doc.Load(Path.Combine(dir, "Assets", "Resources", name + ".xml"));
-			return doc;
-		}
-
-		public void Dispose()
-		{
-			Directory.SetCurrentDirectory(oldCwd);
-			Directory.Delete(dir, true);
-		}
-
-		static string ShippedResources([CallerFilePath] string source = "")
-		{
-			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-				if (File.Exists(Path.Combine(d.FullName, "tests", "LevelToolsTests.cs")))
-					return Path.Combine(d.FullName, "Assets", "Resources");
-			return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(source)), "Assets", "Resources");
-		}
 	}
 
 	// ---- the jobs ----
@@ -246,7 +204,7 @@ public class LevelToolsTests
 	[Fact]
 	public void LevelExporter_SavesAndLoadsEverySection()
 	{
-		using (TempResources files = new TempResources())
+		using (TempWorld files = new TempWorld())
 		{
 			LevelExporter exporter = BuildEditor();
 			LevelHandler level = exporter.levelHandler;
@@ -425,7 +383,7 @@ public class LevelToolsTests
 	[Fact]
 	public void SaveAndLoad_GiveTheSameTerrainAndSplineTerrain()
 	{
-		using (new TempResources())
+		using (new TempWorld())
 		{
 			LevelExporter exporter = BuildEditor();
 			exporter.options.levelName = "RoundTrip";

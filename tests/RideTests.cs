@@ -8,38 +8,12 @@ using Object = UnityEngine.Object;
 // The ride (issue 4): CharacterController and CharacterCamera as the ride scene (Scenes.BuildRide)
 // joins them on the shipped levels, then the rules they rest on. Each test runs in a temp copy of
 // Assets/Resources and reads what the game printed (sounds, achievements).
-public class RideTests : IDisposable
+public class RideTests : TempWorld
 {
-	readonly string cwd = Directory.GetCurrentDirectory();
-	readonly string temp = Path.Combine(Path.GetTempPath(), "ride-" + Guid.NewGuid().ToString("N"));
-	readonly TextWriter stdout = Console.Out;
-	readonly StringWriter printed = new StringWriter();
 	CharacterController car;
 
-	public RideTests()
-	{
-		string root = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(root, "Assets", "Resources")))
-			root = Path.GetDirectoryName(root);
-		Directory.CreateDirectory(Path.Combine(temp, "Assets", "Resources"));
-		foreach (string file in Directory.GetFiles(Path.Combine(root, "Assets", "Resources")))
-			File.Copy(file, Path.Combine(temp, "Assets", "Resources", Path.GetFileName(file)));
-		Directory.SetCurrentDirectory(temp);
-		Console.SetOut(printed);
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(stdout);
-		Directory.SetCurrentDirectory(cwd);
-		HillrideDebugMode.isDebug = false;
-		Directory.Delete(temp, true);
-	}
-
-	static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
 	static T Field<T>(object target, string name) { return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target); }
 	static Animation Ani { get { return Find<CharacterModel>().MeshAni.animation; } }
-	string Printed { get { return printed.ToString(); } }
 
 	static void Near(Vector3 expected, Vector3 actual)
 	{

@@ -10,40 +10,13 @@ using Object = UnityEngine.Object;
 // (Scenes.BuildRide, Scenes.BuildStoryscore) join them on the shipped levels, then the rules they
 // rest on. Each test runs in a temp copy of Assets/Resources (the savegame lands in its
 // PersistentData) and reads what the game printed.
-public class StoryTests : IDisposable
+public class StoryTests : TempWorld
 {
-	readonly string cwd = Directory.GetCurrentDirectory();
-	readonly string temp = Path.Combine(Path.GetTempPath(), "story-" + Guid.NewGuid().ToString("N"));
-	readonly TextWriter stdout = Console.Out;
-	readonly StringWriter printed = new StringWriter();
-
-	public StoryTests()
-	{
-		string root = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(root, "Assets", "Resources")))
-			root = Path.GetDirectoryName(root);
-		Directory.CreateDirectory(Path.Combine(temp, "Assets", "Resources"));
-		foreach (string file in Directory.GetFiles(Path.Combine(root, "Assets", "Resources")))
-			File.Copy(file, Path.Combine(temp, "Assets", "Resources", Path.GetFileName(file)));
-		Directory.SetCurrentDirectory(temp);
-		Console.SetOut(printed);
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(stdout);
-		Directory.SetCurrentDirectory(cwd);
-		HillrideDebugMode.isDebug = false;
-		Directory.Delete(temp, true);
-	}
-
-	static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
 	static object Field(object target, string name) { return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target); }
 	static string Stage(ScenarioHandler scenario) { return Field(scenario, "currentSequence").ToString(); }
 	static int LevelNumber(ScenarioHandler scenario) { return (int)Field(scenario, "currentLevelNumber"); }
 	static bool Deserved(AchievmentList.Kind kind) { return Find<AchievmentHandler>().deserved[(int)kind]; }
 	static Highscore Score { get { return Find<HighscoreHandler>().highscore; } }
-	string Printed { get { return printed.ToString(); } }
 
 	static int Count(string text, string part)
 	{
