@@ -46,6 +46,13 @@ public class BuildTests
 		Material shown = go.GetComponent<MeshRenderer>().sharedMaterial;
 		Assert.NotSame(board.material, shown);
 		Assert.Equal(Color.red, shown.color);
+
+		// A TopLeft pivot chosen before Start shapes the fresh quad too.
+		Billboard topLeft = new GameObject("TopLeft").AddComponent<Billboard>();
+		topLeft.material = board.material;
+		topLeft.pivot = Billboard.Pivot.TopLeft;
+		Engine.Frame(1f / 60f);
+		Near(new[] { new Vector3(0, -1, 0), new Vector3(1, -1, 0), new Vector3(0, 0, 0), new Vector3(1, 0, 0) }, topLeft.GetComponent<MeshFilter>().sharedMesh.vertices);
 	}
 
 	[Fact]
