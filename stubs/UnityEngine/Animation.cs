@@ -10,13 +10,6 @@ namespace UnityEngine
 	public class Animation : Behaviour, IEnumerable
 	{
 		private List<AnimationState> states = new List<AnimationState>();
-		private AnimationClip defaultClip;
-
-		public AnimationClip clip
-		{
-			get { return defaultClip; }
-			set { defaultClip = value; }
-		}
 
 		public AnimationState this[string name] { get { return Find(name); } }
 
@@ -32,8 +25,6 @@ namespace UnityEngine
 				return false;
 			}
 		}
-
-		public int GetClipCount() { return states.Count; }
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
@@ -52,19 +43,6 @@ namespace UnityEngine
 			return state != null ? state.clip : null;
 		}
 
-		public bool Play()
-		{
-			if (defaultClip == null)
-				return false;
-			AnimationState state = FindByClip(defaultClip);
-			if (state == null)
-			{
-				state = new AnimationState(defaultClip, defaultClip.name);
-				states.Add(state);
-			}
-			return Play(state.name);
-		}
-
 		// Stops the other clips of the same layer; a playing clip is not rewound.
 		public bool Play(string animation)
 		{
@@ -80,26 +58,10 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool CrossFade(string animation)
-		{
-			return Play(animation);
-		}
-
-		public bool CrossFade(string animation, float fadeLength)
-		{
-			return Play(animation);
-		}
-
 		public bool IsPlaying(string name)
 		{
 			AnimationState state = Find(name);
 			return state != null && state.playing;
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState state in states)
-				StopState(state);
 		}
 
 		public void Stop(string name)
@@ -107,12 +69,6 @@ namespace UnityEngine
 			AnimationState state = Find(name);
 			if (state != null)
 				StopState(state);
-		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState state in states)
-				state.time = 0f;
 		}
 
 		public void Rewind(string name)
@@ -148,16 +104,6 @@ namespace UnityEngine
 			foreach (AnimationState state in states)
 			{
 				if (state.name == name)
-					return state;
-			}
-			return null;
-		}
-
-		private AnimationState FindByClip(AnimationClip clip)
-		{
-			foreach (AnimationState state in states)
-			{
-				if (state.clip == clip)
 					return state;
 			}
 			return null;

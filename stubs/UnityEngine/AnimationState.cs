@@ -26,40 +26,16 @@ namespace UnityEngine
 		public AnimationClip clip { get { return stateClip; } }
 		public float length { get { return stateClip != null ? stateClip.length : 0f; } }
 
-		public bool enabled
-		{
-			get { return playing; }
-			set { playing = value; }
-		}
-
 		public float time
 		{
 			get { return stateTime; }
 			set { stateTime = value; }
 		}
 
-		public float normalizedTime
-		{
-			get { return length > 0f ? stateTime / length : 0f; }
-			set { stateTime = value * length; }
-		}
-
-		public float speed
-		{
-			get { return stateSpeed; }
-			set { stateSpeed = value; }
-		}
-
 		public int layer
 		{
 			get { return stateLayer; }
 			set { stateLayer = value; }
-		}
-
-		public WrapMode wrapMode
-		{
-			get { return stateWrapMode; }
-			set { stateWrapMode = value; }
 		}
 
 		internal void Advance(float deltaTime)

@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return currentPlatform; } }
 		public static bool isEditor { get { return editor; } }
-		public static bool isPlaying { get { return true; } }
 		public static string loadedLevelName { get { return levelName; } }
 
 		public static string persistentDataPath

@@ -26,12 +26,6 @@ namespace UnityEngine
 			set { sourceVolume = Math.Max(0f, Math.Min(1f, value)); }
 		}
 
-		public float pitch
-		{
-			get { return sourcePitch; }
-			set { sourcePitch = value; }
-		}
-
 		public bool loop
 		{
 			get { return sourceLoop; }
@@ -39,12 +33,6 @@ namespace UnityEngine
 		}
 
 		public bool isPlaying { get { return playing; } }
-
-		public float time
-		{
-			get { return playedTime; }
-			set { playedTime = value; }
-		}
 
 		public void Play()
 		{

@@ -34,7 +34,6 @@ namespace UnityEngine
 				return false;
 			float tMin = 0f, tMax = float.MaxValue;
 			int axis = -1;
-			float sign = 0f;
 			for (int i = 0; i < 3; i++)
 			{
 				if (Math.Abs(d[i]) < 1E-12f)
@@ -44,9 +43,8 @@ namespace UnityEngine
 					continue;
 				}
 				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				float s = -1f;
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; s = 1f; }
-				if (t1 > tMin) { tMin = t1; axis = i; sign = s; }
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				if (t1 > tMin) { tMin = t1; axis = i; }
 				if (t2 < tMax) tMax = t2;
 				if (tMin > tMax)
 					return false;
@@ -57,10 +55,7 @@ namespace UnityEngine
 			float dist = (p - ray.origin).magnitude;
 			if (dist > maxDistance)
 				return false;
-			Vector3 ln = Vector3.zero;
-			ln[axis] = sign;
 			hit.m_Point = p;
-			hit.m_Normal = toLocal.transpose.MultiplyVector(ln).normalized;
 			hit.m_Distance = dist;
 			return true;
 		}

@@ -1,23 +1,15 @@
 // Stand-in for the Unity 4 engine's UnityEngine.Camera: nothing is rendered; it maps between the fixed
-// 960 x 640 screen and the world (perspective or orthographic) and holds its settings.
+// 960 x 640 screen and the world as a perspective camera (field of view 60) and holds its settings.
 using System;
 
 namespace UnityEngine
 {
 	public sealed class Camera : Behaviour
 	{
-		private float fov = 60f;
-		private bool ortho;
-		private float orthoSize = 5f;
-		private float near = 0.3f;
-		private float far = 1000f;
+		private const float fov = 60f;
+		private const float near = 0.3f;
 		private TransparencySortMode sortMode;
 
-		public float fieldOfView { get { return fov; } set { fov = value; } }
-		public bool orthographic { get { return ortho; } set { ortho = value; } }
-		public float orthographicSize { get { return orthoSize; } set { orthoSize = value; } }
-		public float nearClipPlane { get { return near; } set { near = value; } }
-		public float farClipPlane { get { return far; } set { far = value; } }
 		public TransparencySortMode transparencySortMode { get { return sortMode; } set { sortMode = value; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -47,11 +39,6 @@ namespace UnityEngine
 			float y = position.y / Screen.height * 2f - 1f;
 			Transform t = transform;
 			Quaternion rotation = t.rotation;
-			if (ortho)
-			{
-				Vector3 offset = new Vector3(x * orthoSize * aspect, y * orthoSize, near);
-				return new Ray(t.position + rotation * offset, rotation * Vector3.forward);
-			}
 			float tanHalf = (float)Math.Tan(fov * 0.5 * Math.PI / 180.0);
 			Vector3 direction = new Vector3(x * tanHalf * aspect, y * tanHalf, 1f);
 			return new Ray(t.position + rotation * (direction * near), (rotation * direction).normalized);
@@ -62,18 +49,9 @@ namespace UnityEngine
 		{
 			Transform t = transform;
 			Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
-			float x, y;
-			if (ortho)
-			{
-				x = local.x / (orthoSize * aspect);
-				y = local.y / orthoSize;
-			}
-			else
-			{
-				float tanHalf = (float)Math.Tan(fov * 0.5 * Math.PI / 180.0);
-				x = local.x / (local.z * tanHalf * aspect);
-				y = local.y / (local.z * tanHalf);
-			}
+			float tanHalf = (float)Math.Tan(fov * 0.5 * Math.PI / 180.0);
+			float x = local.x / (local.z * tanHalf * aspect);
+			float y = local.y / (local.z * tanHalf);
 			return new Vector3((x + 1f) * 0.5f * Screen.width, (y + 1f) * 0.5f * Screen.height, local.z);
 		}
 	}

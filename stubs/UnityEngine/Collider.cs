@@ -1,7 +1,6 @@
 // Stand-in for the Unity 4 engine's UnityEngine.Collider: the base of the shapes the stand-in physics knows
 // (SphereCollider, BoxCollider, MeshCollider), with world bounds, ray casts and sphere contacts.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -12,12 +11,6 @@ namespace UnityEngine
 		private PhysicMaterial m_Material;
 
 		public PhysicMaterial material
-		{
-			get { return m_Material; }
-			set { m_Material = value; }
-		}
-
-		public PhysicMaterial sharedMaterial
 		{
 			get { return m_Material; }
 			set { m_Material = value; }
@@ -55,7 +48,6 @@ namespace UnityEngine
 				return false;
 			if (!RaycastShape(ray, distance, out hitInfo))
 				return false;
-			hitInfo.m_Collider = this;
 			return true;
 		}
 
@@ -86,7 +78,6 @@ namespace UnityEngine
 		internal Vector3 velocity;
 		internal RigidbodyConstraints constraints;
 		internal bool touching;
-		internal List<ContactPoint> points = new List<ContactPoint>();
 
 		// point: closest surface point; normal: out of the surface toward the sphere; separation: distance of
 		// the center from the surface along the normal (negative when the center is behind the surface).
@@ -96,10 +87,6 @@ namespace UnityEngine
 			if (separation >= radius + skin)
 				return;
 			touching = true;
-			ContactPoint cp = new ContactPoint();
-			cp.m_Point = point;
-			cp.m_Normal = normal;
-			points.Add(cp);
 
 			Vector3 allowed = normal;
 			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) allowed.x = 0f;

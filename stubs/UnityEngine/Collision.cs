@@ -7,13 +7,8 @@ namespace UnityEngine
 		internal Collider m_Collider;
 		internal Rigidbody m_Rigidbody;
 		internal Vector3 m_RelativeVelocity;
-		internal ContactPoint[] m_Contacts = new ContactPoint[0];
 
 		public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
-		public Collider collider { get { return m_Collider; } }
-		public Rigidbody rigidbody { get { return m_Rigidbody; } }
 		public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : (m_Collider != null ? m_Collider.transform : null); } }
-		public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : (m_Collider != null ? m_Collider.gameObject : null); } }
-		public ContactPoint[] contacts { get { return m_Contacts; } }
 	}
 }

@@ -1,61 +1,30 @@
 // Stand-in for the Unity 4 engine's UnityEngine.Coroutine: an enumerator stepped once a frame
-// (after Update); it may yield null, WaitForSeconds, another Coroutine or a nested IEnumerator.
+// (after Update) until it ends; what it yields is not looked at.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal bool done;
 		internal int startFrame;
-		private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		private float waitUntil;
-		private Coroutine waitFor;
+		private readonly IEnumerator routine;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
+			this.routine = routine;
 			startFrame = Time.frameCount;
-			if (routine != null)
-				stack.Push(routine);
-			else
-				done = true;
-		}
-
-		internal bool IsWaiting
-		{
-			get { return (waitFor != null && !waitFor.done) || Time.time < waitUntil; }
+			done = routine == null;
 		}
 
 		internal void Step()
 		{
-			waitFor = null;
 			try
 			{
-				while (!done)
-				{
-					IEnumerator top = stack.Peek();
-					if (!top.MoveNext())
-					{
-						stack.Pop();
-						done = stack.Count == 0;
-						continue;
-					}
-					object current = top.Current;
-					if (current is IEnumerator)
-					{
-						stack.Push((IEnumerator)current);
-						continue;
-					}
-					if (current is WaitForSeconds)
-						waitUntil = Time.time + ((WaitForSeconds)current).seconds;
-					else if (current is Coroutine)
-						waitFor = (Coroutine)current;
-					return;
-				}
+				done = done || !routine.MoveNext();
 			}
 			catch (Exception e)
 			{

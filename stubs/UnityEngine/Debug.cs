@@ -24,10 +24,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-		{
-		}
-
 		public static void Break()
 		{
 		}

@@ -117,7 +117,7 @@ namespace UnityEngine
 					coroutine.done = true;
 					continue;
 				}
-				if (coroutine.startFrame == Time.frameCount || coroutine.IsWaiting)
+				if (coroutine.startFrame == Time.frameCount)
 					continue;
 				coroutine.Step();
 			}

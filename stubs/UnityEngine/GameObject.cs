@@ -17,10 +17,6 @@ namespace UnityEngine
 
 		private static readonly Dictionary<string, Dictionary<Type, MethodInfo>> receivers = new Dictionary<string, Dictionary<Type, MethodInfo>>();
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -30,22 +26,9 @@ namespace UnityEngine
 			Engine.gameObjects.Add(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type type in components)
-				AddComponent(type);
-		}
-
 		public Transform transform { get { return ownTransform; } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-
-		public GameObject gameObject { get { return this; } }
 
 		public int layer
 		{
@@ -58,8 +41,6 @@ namespace UnityEngine
 			get { return objectTag; }
 			set { objectTag = value; }
 		}
-
-		public bool CompareTag(string tag) { return objectTag == tag; }
 
 		// Unity 4: `active` reads and writes the object's own flag.
 		public bool active
@@ -137,28 +118,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		// Unity: the first active one, on this object or its children (depth first).
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			if (!activeInHierarchy)
-				return null;
-			T c = GetComponent<T>();
-			if (c != null)
-				return c;
-			for (int i = 0; i < ownTransform.childCount; i++)
-			{
-				c = ownTransform.GetChild(i).gameObject.GetComponentInChildren<T>();
-				if (c != null)
-					return c;
-			}
-			return null;
-		}
-
-		public T[] GetComponentsInChildren<T>() where T : Component
-		{
-			return GetComponentsInChildren<T>(false);
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
 		{
 			List<T> list = new List<T>();
@@ -195,11 +154,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
 		}
 
 		// Calls the named method (public or private) on every script of the object; a method
@@ -287,16 +241,6 @@ namespace UnityEngine
 				Transform found = go.transform.Find(name.TrimStart('/').Substring(path[0].Length + 1));
 				if (found != null && found.gameObject.activeInHierarchy)
 					return found.gameObject;
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.gameObjects)
-			{
-				if (!go.destroyed && go.objectTag == tag && go.activeInHierarchy)
-					return go;
 			}
 			return null;
 		}

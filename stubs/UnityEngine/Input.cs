@@ -1,5 +1,5 @@
 // Stand-in for the Unity 4 engine's UnityEngine.Input: Engine sets which keys and mouse buttons are
-// held and where the mouse is; each frame sees the holds as they were at its start, and Get...Down/Up
+// held and where the mouse is; each frame sees the holds as they were at its start, and Get...Down
 // are true only in the first frame a hold (or its end) is seen.
 using System.Collections.Generic;
 
@@ -10,23 +10,18 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> frameHeld = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 		internal static Vector3 mousePos = Vector3.zero;
 
 		public static Vector3 mousePosition { get { return mousePos; } }
 
 		public static bool GetKey(KeyCode key) { return frameHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
 		public static bool GetMouseButton(int button) { return frameHeld.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
 
 		// Unity's default input manager: "Jump" is the space bar.
-		public static bool GetButton(string buttonName) { return GetKey(ButtonKey(buttonName)); }
 		public static bool GetButtonDown(string buttonName) { return GetKeyDown(ButtonKey(buttonName)); }
-		public static bool GetButtonUp(string buttonName) { return GetKeyUp(ButtonKey(buttonName)); }
 
 		private static KeyCode ButtonKey(string buttonName)
 		{
@@ -57,16 +52,10 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			down.Clear();
-			up.Clear();
 			foreach (KeyCode key in held)
 			{
 				if (!frameHeld.Contains(key))
 					down.Add(key);
-			}
-			foreach (KeyCode key in frameHeld)
-			{
-				if (!held.Contains(key))
-					up.Add(key);
 			}
 			frameHeld.Clear();
 			frameHeld.UnionWith(held);
@@ -77,7 +66,6 @@ namespace UnityEngine
 			held.Clear();
 			frameHeld.Clear();
 			down.Clear();
-			up.Clear();
 			mousePos = Vector3.zero;
 		}
 	}

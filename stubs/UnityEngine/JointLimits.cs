@@ -3,9 +3,5 @@ namespace UnityEngine
 {
 	public struct JointLimits
 	{
-		public float min;
-		public float minBounce;
-		public float max;
-		public float maxBounce;
 	}
 }

@@ -3,8 +3,5 @@ namespace UnityEngine
 {
 	public struct JointMotor
 	{
-		public float targetVelocity;
-		public float force;
-		public bool freeSpin;
 	}
 }

@@ -3,8 +3,5 @@ namespace UnityEngine
 {
 	public struct JointSpring
 	{
-		public float spring;
-		public float damper;
-		public float targetPosition;
 	}
 }

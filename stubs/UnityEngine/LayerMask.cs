@@ -12,19 +12,6 @@ namespace UnityEngine
 			"", "", "", "", "", "", "", ""
 		};
 
-		private int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask m = new LayerMask();
-			m.m_Mask = intVal;
-			return m;
-		}
-
 		// -1 for a name no layer has.
 		public static int NameToLayer(string layerName)
 		{
@@ -34,25 +21,6 @@ namespace UnityEngine
 				if (layerNames[i] == layerName)
 					return i;
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= layerNames.Length)
-				return "";
-			return layerNames[layer];
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-					mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

@@ -38,18 +38,6 @@ namespace UnityEngine
 			set { texture = value; }
 		}
 
-		public Vector2 mainTextureScale
-		{
-			get { return textureScale; }
-			set { textureScale = value; }
-		}
-
-		public Vector2 mainTextureOffset
-		{
-			get { return textureOffset; }
-			set { textureOffset = value; }
-		}
-
 		public int renderQueue
 		{
 			get { return queue; }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity 4 engine's UnityEngine.Mesh: plain mesh data (arrays, bounds, normals,
-// CombineMeshes); nothing is uploaded or drawn.
+// Stand-in for the Unity 4 engine's UnityEngine.Mesh: plain mesh data (arrays, CombineMeshes); nothing is
+// uploaded or drawn.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +13,6 @@ namespace UnityEngine
 		private Vector2[] meshUv = new Vector2[0];
 		private Vector4[] meshTangents = new Vector4[0];
 		private Color[] meshColors = new Color[0];
-		private Bounds meshBounds;
 		private bool dynamic;
 
 		public Mesh()
@@ -39,12 +38,6 @@ namespace UnityEngine
 		public Color[] colors { get { return meshColors; } set { meshColors = Copy(value); } }
 		public int vertexCount { get { return meshVertices.Length; } }
 
-		public Bounds bounds
-		{
-			get { return meshBounds; }
-			set { meshBounds = value; }
-		}
-
 		public void Clear()
 		{
 			meshVertices = new Vector3[0];
@@ -53,7 +46,6 @@ namespace UnityEngine
 			meshUv = new Vector2[0];
 			meshTangents = new Vector4[0];
 			meshColors = new Color[0];
-			meshBounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
 		public void MarkDynamic()
@@ -63,36 +55,6 @@ namespace UnityEngine
 
 		public void RecalculateBounds()
 		{
-			if (meshVertices.Length == 0)
-			{
-				meshBounds = new Bounds(Vector3.zero, Vector3.zero);
-				return;
-			}
-			Vector3 min = meshVertices[0];
-			Vector3 max = meshVertices[0];
-			foreach (Vector3 v in meshVertices)
-			{
-				min = Vector3.Min(min, v);
-				max = Vector3.Max(max, v);
-			}
-			meshBounds = new Bounds((min + max) * 0.5f, max - min);
-		}
-
-		// Smooth normals: each vertex gets the normalized sum of its triangles' face normals.
-		public void RecalculateNormals()
-		{
-			Vector3[] result = new Vector3[meshVertices.Length];
-			for (int i = 0; i + 2 < meshTriangles.Length; i += 3)
-			{
-				int a = meshTriangles[i], b = meshTriangles[i + 1], c = meshTriangles[i + 2];
-				Vector3 face = Vector3.Cross(meshVertices[b] - meshVertices[a], meshVertices[c] - meshVertices[a]);
-				result[a] += face;
-				result[b] += face;
-				result[c] += face;
-			}
-			for (int i = 0; i < result.Length; i++)
-				result[i] = result[i].normalized;
-			meshNormals = result;
 		}
 
 		public void CombineMeshes(CombineInstance[] combine)

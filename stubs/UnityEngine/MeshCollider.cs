@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public class MeshCollider : Collider
 	{
-		public bool convex;
 		private Mesh m_SharedMesh;
 
 		// World-space copy of the mesh, rebuilt when the mesh, its arrays or the transform change.
@@ -111,7 +110,6 @@ namespace UnityEngine
 			Vector3 o = ray.origin, dir = ray.direction;
 			float best = maxDistance;
 			int bestTriangle = -1;
-			Vector3 bestNormal = Vector3.zero;
 			for (int t = 0; t < triangles.Length / 3; t++)
 			{
 				Vector3 a = worldVertices[triangles[t * 3]], b = worldVertices[triangles[t * 3 + 1]], c = worldVertices[triangles[t * 3 + 2]];
@@ -137,14 +135,11 @@ namespace UnityEngine
 					continue;
 				best = dist;
 				bestTriangle = t;
-				bestNormal = n.normalized;
 			}
 			if (bestTriangle < 0)
 				return false;
 			hit.m_Point = ray.GetPoint(best);
-			hit.m_Normal = bestNormal;
 			hit.m_Distance = best;
-			hit.m_TriangleIndex = bestTriangle;
 			return true;
 		}
 

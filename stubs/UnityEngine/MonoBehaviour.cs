@@ -27,15 +27,6 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine coroutine in Engine.coroutines)
-			{
-				if (coroutine.owner == this)
-					coroutine.done = true;
-			}
-		}
-
 		internal bool HasMessage(Msg msg)
 		{
 			if (messages == null)

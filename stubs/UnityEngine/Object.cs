@@ -128,15 +128,6 @@ namespace UnityEngine
 			return Engine.Clone(original);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object clone = Engine.Clone(original);
-			Transform t = clone is GameObject ? ((GameObject)clone).transform : ((Component)clone).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return clone;
-		}
-
 		// Used for assets (Material, Mesh, ...) by Instantiate.
 		internal virtual Object CloneAsset()
 		{

@@ -20,15 +20,8 @@ namespace UnityEngine
 
 		private List<Particle> particles = new List<Particle>();
 		private bool playing;
-		private bool emission = true;
 
 		public bool isPlaying { get { return playing; } }
-
-		public bool enableEmission
-		{
-			get { return emission; }
-			set { emission = value; }
-		}
 
 		public int particleCount { get { return particles.Count; } }
 
@@ -43,20 +36,10 @@ namespace UnityEngine
 				system.playing = true;
 		}
 
-		public void Stop()
-		{
-			Stop(true);
-		}
-
 		public void Stop(bool withChildren)
 		{
 			foreach (ParticleSystem system in Systems(withChildren))
 				system.playing = false;
-		}
-
-		public void Clear()
-		{
-			particles.Clear();
 		}
 
 		public int GetParticles(Particle[] buffer)

@@ -4,10 +4,6 @@ namespace UnityEngine
 {
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
-		public float bounciness;
-
 		public PhysicMaterial()
 		{
 		}

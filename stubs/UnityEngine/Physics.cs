@@ -9,9 +9,7 @@ namespace UnityEngine
 {
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		// A sphere within this distance of a surface is still touching it (so a resting body stays in contact).
 		internal const float ContactSkin = 0.01f;
@@ -24,25 +22,6 @@ namespace UnityEngine
 		{
 			get { return s_Gravity; }
 			set { s_Gravity = value; }
-		}
-
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
-		{
-			if (ignore)
-			{
-				s_IgnoredLayers[layer1] |= 1 << layer2;
-				s_IgnoredLayers[layer2] |= 1 << layer1;
-			}
-			else
-			{
-				s_IgnoredLayers[layer1] &= ~(1 << layer2);
-				s_IgnoredLayers[layer2] &= ~(1 << layer1);
-			}
-		}
-
-		public static void IgnoreLayerCollision(int layer1, int layer2)
-		{
-			IgnoreLayerCollision(layer1, layer2, true);
 		}
 
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
@@ -72,30 +51,12 @@ namespace UnityEngine
 				RaycastHit hit;
 				if (c.RaycastShape(ray, best, out hit) && (!found || hit.m_Distance < best))
 				{
-					hit.m_Collider = c;
 					hitInfo = hit;
 					best = hit.m_Distance;
 					found = true;
 				}
 			}
 			return found;
-		}
-
-		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(ray, out hit, distance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(new Ray(origin, direction), out hit, distance, layerMask);
 		}
 
 		#endregion
@@ -182,39 +143,30 @@ namespace UnityEngine
 
 		private static void Integrate(Rigidbody body, float dt, Dictionary<Rigidbody, HingeJoint> held)
 		{
-			Vector3 acceleration = body.pendingAcceleration;
-			Vector3 angularAcceleration = body.pendingAngularAcceleration;
-			body.pendingAcceleration = Vector3.zero;
-			body.pendingAngularAcceleration = Vector3.zero;
-			bool hasMove = body.hasPendingMove;
-			body.hasPendingMove = false;
 			if (held.ContainsKey(body))
 				return;
 			Transform t = body.transform;
-			if (hasMove)
-				t.position = body.pendingMove;
-			if (body.isKinematic || body.IsSleeping())
+			if (body.isKinematic)
 				return;
 
 			RigidbodyConstraints frozen = body.constraints;
 			Vector3 v = body.velocity;
 			if (body.useGravity)
 				v += s_Gravity * dt;
-			v += acceleration * dt;
 			v *= 1f / (1f + body.drag * dt);
 			if ((frozen & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
 			if ((frozen & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
 			if ((frozen & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
-			body.SetVelocityInternal(v);
+			body.velocity = v;
 			if (v.sqrMagnitude > 0f)
 				t.position = t.position + v * dt;
 
-			Vector3 w = body.angularVelocity + angularAcceleration * dt;
+			Vector3 w = body.angularVelocity;
 			w *= 1f / (1f + body.angularDrag * dt);
 			if ((frozen & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
 			if ((frozen & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
 			if ((frozen & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
-			body.SetAngularVelocityInternal(w);
+			body.angularVelocity = w;
 			float speed = w.magnitude;
 			if (speed > 0f)
 				t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, w / speed) * t.rotation;
@@ -249,7 +201,6 @@ namespace UnityEngine
 					continue;
 
 				contact.touching = false;
-				contact.points.Clear();
 				other.CollideSphere(contact);
 				if (!contact.touching)
 					continue;
@@ -260,7 +211,6 @@ namespace UnityEngine
 				pair.bodyB = otherBody;
 				pair.velocityA = velocityBefore;
 				pair.velocityB = otherBody != null ? otherBody.velocity : Vector3.zero;
-				pair.points = contact.points.ToArray();
 				if (!touching.Exists(p => p.SameAs(pair)))
 					touching.Add(pair);
 			}
@@ -268,7 +218,7 @@ namespace UnityEngine
 			Vector3 delta = contact.center - startCenter;
 			if (delta.sqrMagnitude > 0f)
 				body.transform.position = body.transform.position + delta;
-			body.SetVelocityInternal(contact.velocity);
+			body.velocity = contact.velocity;
 		}
 
 		// Puts a jointed body at its offset from the connected body (which is placed first when jointed too).
@@ -286,13 +236,13 @@ namespace UnityEngine
 				Quaternion r = to.transform.rotation;
 				t.position = to.transform.position + r * joint.offsetPosition;
 				t.rotation = r * joint.offsetRotation;
-				body.SetVelocityInternal(to.velocity);
+				body.velocity = to.velocity;
 			}
 			else if (joint.hasOffset)
 			{
 				t.position = joint.offsetPosition;
 				t.rotation = joint.offsetRotation;
-				body.SetVelocityInternal(Vector3.zero);
+				body.velocity = Vector3.zero;
 			}
 			joint.lastPosition = t.position;
 			joint.lastRotation = t.rotation;
@@ -311,7 +261,6 @@ namespace UnityEngine
 			internal Rigidbody bodyB;
 			internal Vector3 velocityA;
 			internal Vector3 velocityB;
-			internal ContactPoint[] points;
 
 			internal bool SameAs(Pair other)
 			{
@@ -337,12 +286,12 @@ namespace UnityEngine
 
 		private static void Send(Pair pair, string message)
 		{
-			SendSide(pair.a, pair.bodyA, pair.b, pair.bodyB, pair.velocityA, pair.velocityB, pair.points, false, message);
-			SendSide(pair.b, pair.bodyB, pair.a, pair.bodyA, pair.velocityB, pair.velocityA, pair.points, true, message);
+			SendSide(pair.a, pair.bodyA, pair.b, pair.bodyB, pair.velocityA, pair.velocityB, message);
+			SendSide(pair.b, pair.bodyB, pair.a, pair.bodyA, pair.velocityB, pair.velocityA, message);
 		}
 
 		// To the collider's object, and to its rigidbody's object when that is another one.
-		private static void SendSide(Collider self, Rigidbody selfBody, Collider other, Rigidbody otherBody, Vector3 selfVelocity, Vector3 otherVelocity, ContactPoint[] points, bool swap, string message)
+		private static void SendSide(Collider self, Rigidbody selfBody, Collider other, Rigidbody otherBody, Vector3 selfVelocity, Vector3 otherVelocity, string message)
 		{
 			if (self == null || self.gameObject == null || !self.gameObject.activeInHierarchy)
 				return;
@@ -350,16 +299,6 @@ namespace UnityEngine
 			collision.m_Collider = other;
 			collision.m_Rigidbody = otherBody;
 			collision.m_RelativeVelocity = otherVelocity - selfVelocity;
-			collision.m_Contacts = new ContactPoint[points.Length];
-			for (int i = 0; i < points.Length; i++)
-			{
-				ContactPoint cp = points[i];
-				cp.m_ThisCollider = self;
-				cp.m_OtherCollider = other;
-				if (swap)
-					cp.m_Normal = -cp.m_Normal;
-				collision.m_Contacts[i] = cp;
-			}
 			GameObject target = self.gameObject;
 			target.SendMessage(message, collision, SendMessageOptions.DontRequireReceiver);
 			if (selfBody != null && selfBody.gameObject != null && !ReferenceEquals(selfBody.gameObject, target) && selfBody.gameObject.activeInHierarchy)

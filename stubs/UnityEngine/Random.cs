@@ -6,22 +6,6 @@ namespace UnityEngine
 		private static int currentSeed = System.Environment.TickCount;
 		private static System.Random generator = new System.Random(currentSeed);
 
-		public static int seed
-		{
-			get { return currentSeed; }
-			set
-			{
-				currentSeed = value;
-				generator = new System.Random(value);
-			}
-		}
-
-		// 0 to 1, inclusive.
-		public static float value
-		{
-			get { return (float)generator.NextDouble(); }
-		}
-
 		// min to max, both inclusive.
 		public static float Range(float min, float max)
 		{

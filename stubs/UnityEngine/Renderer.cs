@@ -6,15 +6,8 @@ namespace UnityEngine
 	{
 		private Material[] rendererMaterials = new Material[0];
 		private bool instanced;
-		private bool isEnabled = true;
 		private bool shadowsCast = true;
 		private bool shadowsReceived = true;
-
-		public bool enabled
-		{
-			get { return isEnabled; }
-			set { isEnabled = value; }
-		}
 
 		public bool castShadows
 		{

@@ -46,7 +46,6 @@ namespace UnityEngine
 			if (t < 0f || t > maxDistance)
 				return false;
 			hit.m_Point = ray.GetPoint(t);
-			hit.m_Normal = (hit.m_Point - c).normalized;
 			hit.m_Distance = t;
 			return true;
 		}

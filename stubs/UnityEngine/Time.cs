@@ -17,8 +17,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return inFixedStep ? fixedDelta : frameDelta; } }
 		public static float unscaledDeltaTime { get { return unscaledFrameDelta; } }
 		public static float time { get { return inFixedStep ? (float)fixedGameTime : (float)gameTime; } }
-		public static float fixedTime { get { return (float)fixedGameTime; } }
-		public static float realtimeSinceStartup { get { return (float)realTime; } }
 		public static int frameCount { get { return frames; } }
 
 		public static float timeScale

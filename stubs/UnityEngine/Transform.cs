@@ -55,30 +55,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return localRot.eulerAngles; }
-			set { localRot = Quaternion.Euler(value); }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-		}
-
-		public Vector3 forward
-		{
-			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
-		}
-
 		// Assigning the parent keeps the world pose, as in Unity.
 		public Transform parent
 		{
@@ -95,11 +71,6 @@ namespace UnityEngine
 					t = t.parentTransform;
 				return t;
 			}
-		}
-
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
 		}
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -164,16 +135,6 @@ namespace UnityEngine
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		public bool IsChildOf(Transform other)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform)
-			{
-				if (t == other)
-					return true;
-			}
-			return false;
-		}
-
 		// A child by name, or a path of names separated by '/'.
 		public Transform Find(string name)
 		{
@@ -196,15 +157,11 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string name) { return Find(name); }
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			Vector3 p = localPos + localRot * Vector3.Scale(localScl, point);
 			return parentTransform == null ? p : parentTransform.TransformPoint(p);
 		}
-
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
@@ -213,14 +170,6 @@ namespace UnityEngine
 			return new Vector3(Div(p.x, localScl.x), Div(p.y, localScl.y), Div(p.z, localScl.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
 		public Matrix4x4 localToWorldMatrix
 		{
 			get
@@ -228,31 +177,6 @@ namespace UnityEngine
 				Matrix4x4 local = Matrix4x4.TRS(localPos, localRot, localScl);
 				return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
 			}
-		}
-
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return localToWorldMatrix.inverse; }
-		}
-
-		// Unity's default space is Space.Self.
-		public void Translate(Vector3 translation)
-		{
-			position = position + TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
-		public void Rotate(Vector3 eulerAngles)
-		{
-			localRot = localRot * Quaternion.Euler(eulerAngles);
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
-
-		public void Rotate(Vector3 axis, float angle)
-		{
-			localRot = localRot * Quaternion.AngleAxis(angle, axis);
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -265,11 +189,6 @@ namespace UnityEngine
 			Vector3 direction = worldPosition - position;
 			if (direction.sqrMagnitude > 0f)
 				rotation = Quaternion.LookRotation(direction, worldUp);
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
 		}
 	}
 }

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public enum TransparencySortMode
 	{
 		Default = 0,
-		Perspective = 1,
 		Orthographic = 2,
 	}
 }
