@@ -5,18 +5,11 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		private float clipLength;
-		private WrapMode clipWrapMode = WrapMode.Default;
 
 		public float length
 		{
 			get { return clipLength; }
 			set { clipLength = value; }
-		}
-
-		public WrapMode wrapMode
-		{
-			get { return clipWrapMode; }
-			set { clipWrapMode = value; }
 		}
 	}
 }

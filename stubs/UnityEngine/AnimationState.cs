@@ -11,15 +11,12 @@ namespace UnityEngine
 		internal string stateName;
 		internal bool playing;
 		private float stateTime;
-		private float stateSpeed = 1f;
 		private int stateLayer;
-		private WrapMode stateWrapMode;
 
 		internal AnimationState(AnimationClip clip, string name)
 		{
 			stateClip = clip;
 			stateName = name;
-			stateWrapMode = clip.wrapMode;
 		}
 
 		public string name { get { return stateName; } }
@@ -40,9 +37,7 @@ namespace UnityEngine
 
 		internal void Advance(float deltaTime)
 		{
-			stateTime += deltaTime * stateSpeed;
-			if (stateWrapMode == WrapMode.Loop || stateWrapMode == WrapMode.PingPong || stateWrapMode == WrapMode.ClampForever)
-				return;
+			stateTime += deltaTime;
 			if (stateTime >= length || stateTime < 0f)
 			{
 				playing = false;

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		private AudioClip sourceClip;
 		private float sourceVolume = 1f;
-		private float sourcePitch = 1f;
 		private bool sourceLoop;
 		private bool playing;
 		private float playedTime;
@@ -65,7 +64,7 @@ namespace UnityEngine
 		{
 			if (!playing)
 				return;
-			playedTime += Time.unscaledDeltaTime * sourcePitch;
+			playedTime += Time.unscaledDeltaTime;
 			if (sourceClip == null || playedTime < sourceClip.length)
 				return;
 			if (sourceLoop && sourceClip.length > 0f)

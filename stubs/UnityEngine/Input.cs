@@ -1,6 +1,6 @@
 // Stand-in for the Unity 4 engine's UnityEngine.Input: Engine sets which keys and mouse buttons are
 // held and where the mouse is; each frame sees the holds as they were at its start, and Get...Down
-// are true only in the first frame a hold (or its end) is seen.
+// is true only in the first frame a hold is seen.
 using System.Collections.Generic;
 
 namespace UnityEngine

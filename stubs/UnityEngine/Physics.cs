@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal const float ContactSkin = 0.01f;
 
 		private static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
-		private static readonly int[] s_IgnoredLayers = new int[32];
 		private static List<Pair> s_Touching = new List<Pair>();
 
 		public static Vector3 gravity
@@ -24,16 +23,10 @@ namespace UnityEngine
 			set { s_Gravity = value; }
 		}
 
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return (s_IgnoredLayers[layer1] & (1 << layer2)) != 0;
-		}
-
 		// Back to the start state (Engine.Reset).
 		internal static void Reset()
 		{
 			s_Gravity = new Vector3(0f, -9.81f, 0f);
-			Array.Clear(s_IgnoredLayers, 0, s_IgnoredLayers.Length);
 			s_Touching = new List<Pair>();
 		}
 
@@ -182,7 +175,6 @@ namespace UnityEngine
 			contact.constraints = body.constraints;
 			Vector3 startCenter = contact.center;
 			Vector3 velocityBefore = body.velocity;
-			int layer = sphere.gameObject.layer;
 			HingeJoint ownJoint;
 			held.TryGetValue(body, out ownJoint);
 
@@ -191,8 +183,6 @@ namespace UnityEngine
 				Collider other = colliders[i];
 				Rigidbody otherBody = attached[i];
 				if (ReferenceEquals(other, sphere) || other.isTrigger || (otherBody != null && ReferenceEquals(otherBody, body)))
-					continue;
-				if (GetIgnoreLayerCollision(layer, other.gameObject.layer))
 					continue;
 				HingeJoint otherJoint;
 				if (otherBody != null && held.TryGetValue(otherBody, out otherJoint) && otherJoint.connectedBody == body)
