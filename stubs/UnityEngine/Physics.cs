@@ -2,7 +2,6 @@
 // box and mesh colliders, and the fixed step (Simulate, called by Engine) that moves the rigidbodies, keeps
 // each moving body's SphereColliders out of the other colliders (no other collision response) and sends
 // OnCollisionEnter/Stay/Exit to both sides.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
