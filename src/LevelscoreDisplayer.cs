@@ -4,28 +4,15 @@ using UnityEngine;
 /// Shows the finished level's score (its points and the bags on the roof) with the Animation clip
 /// on its object, and tells the ScenarioHandler when its display time has run.
 /// </summary>
-public class LevelscoreDisplayer : MonoBehaviour
+public class LevelscoreDisplayer : ScoreDisplayer
 {
-	public UILabel scoreLabel;
 	public UILabel bagsLabel;
 	public string showAni = "LevelscoreShow";
 	public float displayTime = 3f;
 
-	private bool isAnimating = false;
-	private Timer displayTimer = new Timer();
-
-	void Update()
+	protected override void OnDisplayDone(ScenarioHandler scenarioHandler)
 	{
-		if (isAnimating && displayTimer.GetTotalTime() >= displayTime)
-		{
-			isAnimating = false;
-
-			ScenarioHandler scenarioHandler = FindObjectOfType(typeof(ScenarioHandler)) as ScenarioHandler;
-			if (scenarioHandler != null)
-			{
-				scenarioHandler.OnLevelscoreDone();
-			}
-		}
+		scenarioHandler.OnLevelscoreDone();
 	}
 
 	public void StartAnimation()
@@ -39,8 +26,6 @@ public class LevelscoreDisplayer : MonoBehaviour
 			Debug.Log("Levelscore: " + scoreLabel.text + " points, " + bagsLabel.text + " bags on the roof");
 		}
 
-		animation.Play(showAni);
-		displayTimer.Restart();
-		isAnimating = true;
+		StartDisplay(showAni, displayTime);
 	}
 }

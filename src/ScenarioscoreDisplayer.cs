@@ -4,9 +4,8 @@ using UnityEngine;
 /// Shows the scenario's total score, and its improvement over the best one when it has improved,
 /// with the Animation clips on its object and the improvement label's object; tells the ScenarioHandler when its display time has run.
 /// </summary>
-public class ScenarioscoreDisplayer : MonoBehaviour
+public class ScenarioscoreDisplayer : ScoreDisplayer
 {
-	public UILabel scoreLabel;
 	public UILabel improvedLabel;
 	public string showAni = "ScenarioscoreShow";
 	public string improvedAni = "ScenarioscoreImproved";
@@ -14,21 +13,9 @@ public class ScenarioscoreDisplayer : MonoBehaviour
 	public bool scenarioscoreHasImproved = false;
 	public int improvedScenarioscore = 0;
 
-	private bool isAnimating = false;
-	private Timer displayTimer = new Timer();
-
-	void Update()
+	protected override void OnDisplayDone(ScenarioHandler scenarioHandler)
 	{
-		if (isAnimating && displayTimer.GetTotalTime() >= displayTime)
-		{
-			isAnimating = false;
-
-			ScenarioHandler scenarioHandler = FindObjectOfType(typeof(ScenarioHandler)) as ScenarioHandler;
-			if (scenarioHandler != null)
-			{
-				scenarioHandler.OnScenarioscoreDone();
-			}
-		}
+		scenarioHandler.OnScenarioscoreDone();
 	}
 
 	public void StartAnimation()
@@ -38,7 +25,7 @@ public class ScenarioscoreDisplayer : MonoBehaviour
 		{
 			scoreLabel.text = Mathf.RoundToInt(highscoreHandler.highscore.GetTotalScenarioscore(-1)).ToString();
 		}
-		animation.Play(showAni);
+		StartDisplay(showAni, displayTime);
 
 		string message = "Scenarioscore: " + scoreLabel.text;
 		if (scenarioscoreHasImproved)
@@ -48,8 +35,5 @@ public class ScenarioscoreDisplayer : MonoBehaviour
 			message += " (" + improvedLabel.text + ")";
 		}
 		Debug.Log(message);
-
-		displayTimer.Restart();
-		isAnimating = true;
 	}
 }
