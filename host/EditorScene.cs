@@ -1,7 +1,7 @@
 // The editor scene, as the scene file would hold it: the level tools (LevelHandler, TerrainGenerator,
 // LevelExporter, EditorTerrainHandler, EditorSplineTerrainHandler) linked as their fields need, a
 // ResourceManager with the terrain and background materials and the level-objects prefab, the level
-// objects, and a Billboard. Art is blank placeholders.
+// objects, and a Billboard. Art is blank placeholders (the Billboard's texture is 256 by 128).
 using UnityEngine;
 
 public static partial class Scenes
@@ -16,6 +16,7 @@ public static partial class Scenes
 		backgroundMaterial.name = "BackgroundMaterial";
 		Material billboardMaterial = new Material("BillboardMaterial");
 		billboardMaterial.name = "BillboardMaterial";
+		billboardMaterial.mainTexture = new Texture2D(256, 128);
 
 		// The level-objects prefab: an asset, not a live scene object, so it is kept below an
 		// inactive holder (Find and FindObjectsOfType skip it; a copy of it is active).

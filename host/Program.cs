@@ -46,6 +46,7 @@ public static class Program
 			case "mouse": MoveMouse(rest); break;
 			case "set": SetPath(rest); break;
 			case "show": ShowPath(rest); break;
+			case "send": Send(rest); break;
 			default: Console.WriteLine("host: unknown command " + command); break;
 		}
 	}
@@ -73,6 +74,18 @@ public static class Program
 		Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
 		Engine.SetMousePosition(new Vector3(screen.x, screen.y, 0f));
 		Console.WriteLine("mouse at " + screen.x.ToString("0", CultureInfo.InvariantCulture) + " " + screen.y.ToString("0", CultureInfo.InvariantCulture));
+	}
+
+	// OBJECT MESSAGE [ARGUMENT], as NGUI's buttons and the native ad plugin send it: the argument is the
+	// object of that name when one exists (the button), otherwise the text (the plugin's string).
+	static void Send(string rest)
+	{
+		string[] parts = rest.Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length < 2) throw new Exception("send needs OBJECT MESSAGE [ARGUMENT]");
+		GameObject target = GameObject.Find(parts[0]);
+		if (target == null) throw new Exception("no object " + parts[0]);
+		object argument = parts.Length < 3 ? null : (object)GameObject.Find(parts[2]) ?? parts[2];
+		target.SendMessage(parts[1], argument);
 	}
 
 	// PATH is Object/Component.member[.member...]; the object's name may hold spaces and slashes.
