@@ -69,8 +69,7 @@ public static class Program
 			Engine.SetMousePosition(new Vector3(x, y, 0f));
 			return;
 		}
-		GameObject target = GameObject.Find(rest);
-		if (target == null) throw new Exception("no object " + rest);
+		GameObject target = FindObject(rest);
 		Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
 		Engine.SetMousePosition(new Vector3(screen.x, screen.y, 0f));
 		Console.WriteLine("mouse at " + screen.x.ToString("0", CultureInfo.InvariantCulture) + " " + screen.y.ToString("0", CultureInfo.InvariantCulture));
@@ -82,10 +81,16 @@ public static class Program
 	{
 		string[] parts = rest.Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (parts.Length < 2) throw new Exception("send needs OBJECT MESSAGE [ARGUMENT]");
-		GameObject target = GameObject.Find(parts[0]);
-		if (target == null) throw new Exception("no object " + parts[0]);
+		GameObject target = FindObject(parts[0]);
 		object argument = parts.Length < 3 ? null : (object)GameObject.Find(parts[2]) ?? parts[2];
 		target.SendMessage(parts[1], argument);
+	}
+
+	static GameObject FindObject(string name)
+	{
+		GameObject obj = GameObject.Find(name);
+		if (obj == null) throw new Exception("no object " + name);
+		return obj;
 	}
 
 	// PATH is Object/Component.member[.member...]; the object's name may hold spaces and slashes.
@@ -100,8 +105,7 @@ public static class Program
 		int slash = path.LastIndexOf('/', path.IndexOf('.') < 0 ? path.Length - 1 : path.IndexOf('.'));
 		string objectName = path.Substring(0, slash);
 		string[] parts = path.Substring(slash + 1).Split('.');
-		GameObject obj = GameObject.Find(objectName);
-		if (obj == null) throw new Exception("no object " + objectName);
+		GameObject obj = FindObject(objectName);
 		members = parts.Skip(1).ToArray();
 		if (parts[0] == "GameObject") return obj;
 		Type type = FindType(parts[0]);
