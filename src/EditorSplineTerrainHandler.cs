@@ -454,7 +454,8 @@ public class EditorSplineTerrainHandler : MonoBehaviour
             InitComponents();
             RasterizeSplinemap();
             GenerateSplineTerrain();
-            CreateSplineTerrainInScene();
+            if (generator != null)
+                CreateSplineTerrainInScene();
             organize.generateSplineTerrain = false;
         }
 

@@ -422,7 +422,7 @@ public class Global
 			// considering, that there are no other components utilizing the mesh object, we only want to delete the mesh object
 			for (int i=0; i < meshList.Count; ++i)
 			{
-				if (meshList[i].gameObject != meshObject)
+				if (meshList[i] != null && meshList[i].gameObject != meshObject)
 					Object.DestroyImmediate(meshList[i].gameObject);
 			}
 		}

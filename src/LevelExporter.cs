@@ -32,6 +32,9 @@ public class LevelExporter : MonoBehaviour {
     // Load methods:
     public void LoadRawLevel(XmlDocument xmlDoc = null) {
         XmlDocument levelDoc = CreateDocument(options.levelName, xmlDoc);
+        if(levelDoc == null) {
+            return;
+        }
         XmlElement levelRootElm = levelDoc.DocumentElement;
 
         // RawLevel shares the level file with SplineTerrain, so its absence is reported and
@@ -91,9 +94,8 @@ public class LevelExporter : MonoBehaviour {
       
         common.SetAttribute("meshSegments", "" + levelHandler.Common.meshSegments);
         // Materials and prefabs are stored by name and resolved on load through ResourceManager or
-        // the Resources folder; the text "null" marks an unset reference. The terrain material is
-        // not null-guarded here, unlike the others.
-        common.SetAttribute("material", "" + levelHandler.Common.material.name);
+        // the Resources folder; the text "null" marks an unset reference.
+        common.SetAttribute("material", "" + (levelHandler.Common.material == null ? "null" : levelHandler.Common.material.name));
         common.SetAttribute("textureScale", "" + levelHandler.Common.textureScale);
         common.SetAttribute("levelObjectsPrefab", "" + (levelHandler.Common.levelObjectsPrefab == null ? "null" : levelHandler.Common.levelObjectsPrefab.name));
         common.SetAttribute("globalLevelName", "" + levelHandler.Common.globalLevelName);
@@ -116,6 +118,9 @@ public class LevelExporter : MonoBehaviour {
 
     public void LoadGlobalLevel(XmlDocument xmlDoc = null) {
         XmlDocument levelDoc = CreateDocument(options.globalLevelName, xmlDoc);
+        if(levelDoc == null) {
+            return;
+        }
         XmlElement levelRootElm = levelDoc.DocumentElement;
 
         // These lookups are not null-checked; the getters skip a missing element, but a missing
@@ -228,6 +233,9 @@ public class LevelExporter : MonoBehaviour {
         }
 
         XmlDocument splineDoc = CreateDocument(options.splineFilename, xmlDoc);
+        if(splineDoc == null) {
+            return;
+        }
         XmlElement splineRootElm = splineDoc.DocumentElement;
 
         // The splinemap is read from the file's root, whatever the root's name is.
@@ -284,6 +292,9 @@ public class LevelExporter : MonoBehaviour {
 
     public TotalTerrain LoadSplineTerrain(XmlDocument xmlDoc = null) {
         XmlDocument levelDoc = CreateDocument(options.levelName, xmlDoc);
+        if(levelDoc == null) {
+            return null;
+        }
         XmlElement levelRootElm = levelDoc.DocumentElement;
 
         LoadTerrainLevelstartFlag(levelRootElm);
@@ -359,6 +370,9 @@ public class LevelExporter : MonoBehaviour {
         }
 
         XmlDocument splineDoc = CreateDocument(options.splineFilename, xmlDoc);
+        if(splineDoc == null) {
+            return;
+        }
         XmlElement splineRootElm = splineDoc.DocumentElement;
 
         XmlElement startSplinePieceElm = (splineRootElm.SelectSingleNode("StartSplinePiece") as XmlElement);
@@ -385,7 +399,7 @@ public class LevelExporter : MonoBehaviour {
         splinemapList.InsertRange(0, loadedPieceList);
 
         // Remove standard first splinePoint, because it is overlapping by the loaded StartSplinePiece, but only if the startsplinepiece was saved with the EditorSplineTerrainHandler:
-        if(Vector3.Distance(splinemapList[loadedPieceList.Count].m_point, splinemapList[loadedPieceList.Count - 1].m_point) <= 0.5f) {
+        if(loadedPieceList.Count > 0 && splinemapList.Count > loadedPieceList.Count && Vector3.Distance(splinemapList[loadedPieceList.Count].m_point, splinemapList[loadedPieceList.Count - 1].m_point) <= 0.5f) {
             splinemapList.RemoveAt(loadedPieceList.Count);
         }
 
@@ -401,6 +415,9 @@ public class LevelExporter : MonoBehaviour {
         }
 
         XmlDocument splineDoc = CreateDocument(options.splineFilename, xmlDoc);
+        if(splineDoc == null) {
+            return;
+        }
         XmlElement splineRootElm = splineDoc.DocumentElement;
 
         XmlElement endSplinePieceElm = (splineRootElm.SelectSingleNode("EndSplinePiece") as XmlElement);
@@ -434,7 +451,7 @@ public class LevelExporter : MonoBehaviour {
 
 
         // Sync new splinepointList:
-        Vector3 loadedListLastPointPos = loadedPieceList[loadedPieceList.Count - 1].m_point;
+        Vector3 loadedListLastPointPos = loadedPieceList.Count > 0 ? loadedPieceList[loadedPieceList.Count - 1].m_point : Vector3.zero;
         for(int i = 0; i < loadedPieceList.Count; i++) {
             // Shift every loaded point along x so that the piece's last point lands at
             // startPosition.x + endPosition2D.x. Example: piece ends at x 10, last terrain part
@@ -444,7 +461,9 @@ public class LevelExporter : MonoBehaviour {
         }
 
         // Remove standard last splinePoint, because it is overlapping by the loaded EndSplinePiece:
-        splinemapList.RemoveAt(splinemapList.Count - 1);
+        if(loadedPieceList.Count > 0 && splinemapList.Count > 0) {
+            splinemapList.RemoveAt(splinemapList.Count - 1);
+        }
         splinemapList.InsertRange(splinemapList.Count, loadedPieceList);
 
 
@@ -471,9 +490,9 @@ public class LevelExporter : MonoBehaviour {
 
         List<BezierSpline.BezierSplinePoint> splinemapList = editorSplineTerrainHandler.Splinemap.m_points;
 
-        // The end index is inclusive, so index 3 saves four points; it must be below the splinemap
-        // count.
-        for(int i = 0; i <= options.startSplinePieceEndsOnIndex; i++) {
+        // The end index is inclusive, so index 3 saves four points; points past the splinemap's
+        // end are not saved.
+        for(int i = 0; i <= options.startSplinePieceEndsOnIndex && i < splinemapList.Count; i++) {
             BezierSpline.BezierSplinePoint splinePoint = splinemapList[i];
             SetSaveElement(splineDoc, startSplinePieceElm, "SplinePoint", splinePoint);
         }
@@ -527,16 +546,16 @@ public class LevelExporter : MonoBehaviour {
         XmlElement rootElm = null;
         XmlElement subRootElm = null;
 
-        // Search existing file:
-        TextAsset asset = (TextAsset)Resources.Load(filename, typeof(TextAsset));
-        if(asset == null) {
+        // Search existing file where SaveFile writes it, as the imported asset may not hold the last save yet:
+        string path = "Assets/Resources/" + filename + ".xml";
+        if(!System.IO.File.Exists(path)) {
             // Create new file-root:
             document.AppendChild(document.CreateXmlDeclaration("1.0", null, null));
             rootElm = document.CreateElement(rootElmName);
             document.AppendChild(rootElm);
         }
         else {
-            document.LoadXml(asset.text);
+            document.Load(path);
             rootElm = document.DocumentElement;
         }
 
@@ -559,7 +578,7 @@ public class LevelExporter : MonoBehaviour {
 
     /// <summary>
     /// A passed document is used as is, so callers can load from memory without a resource file.
-    /// Returns null when the file is missing, and the callers then fail on DocumentElement.
+    /// Returns null when the file is missing, and the callers then load nothing.
     /// </summary>
     private XmlDocument CreateDocument(string fileName, XmlDocument xmlDocument = null) {
         if(xmlDocument != null) {

@@ -759,8 +759,8 @@ public class TerrainGenerator : MonoBehaviour
 		// The initial per-segment slope is the difference of two consecutive points of the
 		// previous part. Segment 0 gets yPos 0, so the ramp starts at the previous part's end
 		// height.
-		Vector2 prevPoint									= totalTerrain[terrainPartIndex - 1].terrainInfo.surfacepoints[levelHandler.Common.meshSegments - 3].point;
-		Vector2 lastPoint									= totalTerrain[terrainPartIndex - 1].terrainInfo.surfacepoints[levelHandler.Common.meshSegments - 2].point;
+		Vector2 prevPoint									= totalTerrain[terrainPartIndex - 1].terrainInfo.surfacepoints[levelHandler.Common.meshSegments].point;
+		Vector2 lastPoint									= totalTerrain[terrainPartIndex - 1].terrainInfo.surfacepoints[levelHandler.Common.meshSegments + 1].point;
 		Vector2 deltaPoint									= lastPoint - prevPoint;
 		
 		float prevYPos										= totalTerrain[terrainPartIndex - 1].terrainInfo.endPosition.y;

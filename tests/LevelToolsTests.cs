@@ -56,6 +56,11 @@ public class LevelToolsTests
 				}
 			}
 
+			// The ramp's first segment keeps the slope of the last part's end, with no kink at the seam.
+			TerrainPart ramp = terrain.terrainParts[level.GetIndexOfRampPart()], beforeRamp = terrain.terrainParts[level.GetIndexOfRampPart() - 1];
+			int endPoint = beforeRamp.terrainInfo.surfacepoints.Count - 2;
+			Assert.Equal(World(beforeRamp, endPoint).y - World(beforeRamp, endPoint - 1).y, World(ramp, 1).y - World(ramp, 0).y, 3);
+
 			float startHeight = terrain.terrainParts[level.GetIndexOfFirstPart()].terrainInfo.surfacepoints[1].point.y;
 			if (isFlat)
 				Assert.Equal(0f, startHeight);
@@ -199,6 +204,13 @@ public class LevelToolsTests
 		Engine.Frame(1 / 60f);
 		Assert.Null(splines.SplineTerrain);
 		Assert.Empty(Global.GetChilds(splines.gameObject));
+
+		// Without a generator the flag only warns, once.
+		splines.generator = null;
+		splines.organize.generateSplineTerrain = true;
+		Engine.Frame(1 / 60f);
+		Assert.False(splines.organize.generateSplineTerrain);
+		Assert.Empty(Global.GetChilds(splines.gameObject));
 	}
 
 	[Fact]
@@ -258,6 +270,22 @@ public class LevelToolsTests
 			TerrainPart lastPart = Find<EditorTerrainHandler>().TotalTerrain.terrainParts[level.GetTotalNumberOfTerrainParts() - 1];
 			Assert.Equal(count + 5, splines.Splinemap.m_points.Count);
 			Assert.Equal(World(lastPart, lastPart.terrainInfo.surfacepoints.Count - 2).x, splines.Splinemap.m_points[count + 4].m_point.x, 3);
+
+			// A level without a terrain material saves it as "null".
+			level.Common.material = null;
+			exporter.save.rawLevel = true;
+			Engine.Frame(1 / 60f);
+			Assert.False(exporter.save.rawLevel);
+			Assert.Equal("null", files.Read("Test").DocumentElement.SelectSingleNode("RawLevel/Common").Attributes["material"].Value);
+
+			// Loading from missing files changes nothing and each flag is done.
+			exporter.options.levelName = exporter.options.globalLevelName = exporter.options.splineFilename = "Missing";
+			exporter.load.rawLevel = exporter.load.globalLevel = exporter.load.splinemap = exporter.load.splineTerrain = true;
+			exporter.load.startSplinePiece = exporter.load.endSplinePiece = true;
+			Engine.Frame(1 / 60f);
+			Assert.False(exporter.load.rawLevel || exporter.load.globalLevel || exporter.load.splinemap || exporter.load.splineTerrain || exporter.load.startSplinePiece || exporter.load.endSplinePiece);
+			Assert.Equal(42f, level.Common.totalTime);
+			Assert.Equal(count + 5, splines.Splinemap.m_points.Count);
 		}
 	}
 
