@@ -84,7 +84,7 @@ public class CharacterController : MonoBehaviour
 		public bool useLimits;
 		public JointLimits limits;
 		public float breakForce;
-		public float breakTorgue;
+		public float breakTorque;
 	}
 
 	[System.Serializable]
@@ -259,7 +259,7 @@ public class CharacterController : MonoBehaviour
 	private bool[] groundedOnTerrains = new bool[2];
 	private bool hadTerrainCollision = true;
 	private int currentLifes;
-	private Timer maxTimeInAirTimer = new Timer();
+	private Timer timeInAirTimer = new Timer();
 	private string currentStunt = string.Empty;
 	private string currentPimpAni = string.Empty;
 	private BagInfo[] savedBags;
@@ -312,8 +312,8 @@ public class CharacterController : MonoBehaviour
 
 		if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
 		{
-			SphereCollider collider = stuntSettings.carStuntCollider as SphereCollider;
-			collider.radius = stuntSettings.iosCarColliderSize;
+			SphereCollider stuntCollider = stuntSettings.carStuntCollider as SphereCollider;
+			stuntCollider.radius = stuntSettings.iosCarColliderSize;
 		}
 	}
 
@@ -336,16 +336,16 @@ public class CharacterController : MonoBehaviour
 			Pausemenu pauseHandler = FindObjectOfType(typeof(Pausemenu)) as Pausemenu;
 
             //	find pause menu.
-            GameObject MenuObject = GameObject.Find("Pause (Panel)");
-            HUD_Tabmenu MenuScript = MenuObject.GetComponent<HUD_Tabmenu>();
+            GameObject pauseMenuObject = GameObject.Find("Pause (Panel)");
+            HUD_Tabmenu pauseTabMenu = pauseMenuObject.GetComponent<HUD_Tabmenu>();
             //	get fortsetzen button in menu.
-            GameObject resumeObject = MenuScript.buttons[0];
+            GameObject resumeObject = pauseTabMenu.buttons[0];
 
             //	to show the pause menu.
             pauseHandler.OnPauseButtonClick();
 
             //	to simulate fortsetzen button click.
-            MenuScript.OnMenupointClick(resumeObject);
+            pauseTabMenu.OnMenupointClick(resumeObject);
 
 		}
 
@@ -394,15 +394,15 @@ public class CharacterController : MonoBehaviour
 
 	public void UpdateRotation(bool forceRotate = false)
 	{
-		float destineRotation = 0.0f;
+		float targetZRotation = 0.0f;
 
 		// The angle from straight up minus 90 gives the pitch of the velocity, e.g. 0 when flat
 		// and 45 when climbing at 45 degrees; for leftward motion it is mirrored below.
-		destineRotation = Vector3.Angle(new Vector3(0.0f, 1.0f, 0.0f), rigidbody.velocity.normalized) - 90.0f;
+		targetZRotation = Vector3.Angle(Vector3.up, rigidbody.velocity.normalized) - 90.0f;
 		
 		if (rigidbody.velocity.x < 0)
 		{
-			destineRotation = 360.0f - destineRotation;
+			targetZRotation = 360.0f - targetZRotation;
 		}
 		
 		// When the horizontal direction flips, or when forced, the rotation snaps to the target
@@ -411,13 +411,13 @@ public class CharacterController : MonoBehaviour
 		    (currentDriveDirection < 0.0f && rigidbody.velocity.x >= 0.0f) ||
 		    forceRotate)
 		{
-			currentZRotation = destineRotation;
+			currentZRotation = targetZRotation;
 			currentDriveDirection = rigidbody.velocity.x;
 		}
 
 		// Exponential easing toward the target; a rotationZSpeed of 10 at 60 fps covers about a
 		// sixth of the remaining gap per frame.
-		currentZRotation += (destineRotation - currentZRotation) * rotationZSpeed * Time.deltaTime;
+		currentZRotation += (targetZRotation - currentZRotation) * rotationZSpeed * Time.deltaTime;
 	}
 
 	#endregion
@@ -584,7 +584,7 @@ public class CharacterController : MonoBehaviour
 		if(debugLabel == null || !HillrideDebugMode.isDebug) return;
 
 		string text = string.Empty;
-		text += "CurrentTimeInAir: " + Global.GetDisplayedFloat(maxTimeInAirTimer.GetTotalTime()) + "\n";
+		text += "CurrentTimeInAir: " + Global.GetDisplayedFloat(timeInAirTimer.GetTotalTime()) + "\n";
 		text += "MaxTimeInAir:     " + Global.GetDisplayedFloat(maxTimeInAir) + "\n";
 		text += "CurrentHeight:    " + Global.GetDisplayedFloat(GetCurrentHeightAboveTerrain()) + "\n";
 		text += "MaxJumpHeight:    " + Global.GetDisplayedFloat(maxJumpHeight) + "\n";
@@ -680,9 +680,7 @@ public class CharacterController : MonoBehaviour
 		Ray ray = camera3D.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hitInfo;
 
-		bool collided = stuntSettings.carStuntCollider.Raycast(ray, out hitInfo, 1000.0f);
-
-		return collided;
+		return stuntSettings.carStuntCollider.Raycast(ray, out hitInfo, 1000.0f);
 	}
 
 	private bool IsOOFGraphicsClicked()
@@ -695,22 +693,20 @@ public class CharacterController : MonoBehaviour
 		Ray ray = camera2D.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hitInfo;
 		
-		bool collided = stuntSettings.oofCollider.Raycast(ray, out hitInfo, 1000.0f);
-
-		return collided;
+		return stuntSettings.oofCollider.Raycast(ray, out hitInfo, 1000.0f);
 	}
 
 	private void PreparePimpStuntAnis()
 	{
-		GameObject obj = characterModel.GetComponent<CharacterModel>().MeshAni;
+		GameObject meshAni = characterModel.GetComponent<CharacterModel>().MeshAni;
 
 		foreach (string ani in stuntSettings.Anis)
 		{
-			obj.animation[ani].layer = 0;
+			meshAni.animation[ani].layer = 0;
 		}
 
-		obj.animation[pimpCarSettings.fadeInAni].layer = 1;
-		obj.animation[pimpCarSettings.fadeOutAni].layer = 1;
+		meshAni.animation[pimpCarSettings.fadeInAni].layer = 1;
+		meshAni.animation[pimpCarSettings.fadeOutAni].layer = 1;
 	}
 
 	private void HandlePimpTransform()
@@ -741,12 +737,12 @@ public class CharacterController : MonoBehaviour
 				pimpInvulnerable = pimpMode;
 			}
 
-			GameObject obj = characterModel.GetComponent<CharacterModel>().MeshAni;
+			GameObject meshAni = characterModel.GetComponent<CharacterModel>().MeshAni;
 			string ani = pimpMode ? pimpCarSettings.fadeInAni : pimpCarSettings.fadeOutAni;
 
 			// If the animation cannot play, no effects run and only invulnerability follows the
 			// new mode.
-			if (obj.animation.Play(ani))
+			if (meshAni.animation.Play(ani))
 			{
 				if (pimpMode)
 				{
@@ -798,9 +794,9 @@ public class CharacterController : MonoBehaviour
 
 		if (currentPimpAni.Length > 0)
 		{
-			GameObject obj = characterModel.GetComponent<CharacterModel>().MeshAni;
+			GameObject meshAni = characterModel.GetComponent<CharacterModel>().MeshAni;
 
-			if (obj.animation.IsPlaying(currentPimpAni) == false)
+			if (meshAni.animation.IsPlaying(currentPimpAni) == false)
 			{
 				currentPimpAni = string.Empty;
 
@@ -842,9 +838,9 @@ public class CharacterController : MonoBehaviour
 
 		if (currentPimpAni.Length > 0)
 		{
-			GameObject obj = characterModel.GetComponent<CharacterModel>().MeshAni;
-			obj.animation.Stop(currentPimpAni);
-			obj.animation.Rewind(currentPimpAni);
+			GameObject meshAni = characterModel.GetComponent<CharacterModel>().MeshAni;
+			meshAni.animation.Stop(currentPimpAni);
+			meshAni.animation.Rewind(currentPimpAni);
 			currentPimpAni = string.Empty;
 		}
 
@@ -866,11 +862,11 @@ public class CharacterController : MonoBehaviour
 		{
 			// A stunt starts only after minFlyTime seconds of air time; the click flag is cleared
 			// at the end of every step, so an early click is dropped.
-			if (maxTimeInAirTimer.GetTotalTime() > stuntSettings.minFlyTime && stuntKlicked)
+			if (timeInAirTimer.GetTotalTime() > stuntSettings.minFlyTime && stuntKlicked)
 			{
 				currentStunt = stuntSettings.Anis[Random.Range(0, stuntSettings.Anis.Length)];
-				GameObject obj = characterModel.GetComponent<CharacterModel>().MeshAni;
-				obj.animation.Play(currentStunt);
+				GameObject meshAni = characterModel.GetComponent<CharacterModel>().MeshAni;
+				meshAni.animation.Play(currentStunt);
 				
 				if (soundsCollection)
 				{
@@ -880,10 +876,10 @@ public class CharacterController : MonoBehaviour
 		}
 		else
 		{
-			GameObject obj = characterModel.GetComponent<CharacterModel>().MeshAni;
+			GameObject meshAni = characterModel.GetComponent<CharacterModel>().MeshAni;
 			bool finished = false;
 		
-			if (obj.animation.IsPlaying(currentStunt))
+			if (meshAni.animation.IsPlaying(currentStunt))
 			{
 				if (groundedOnTerrain >= 0)
 				{
@@ -905,7 +901,6 @@ public class CharacterController : MonoBehaviour
 				}
 
 				finished = true;
-				float mul = (float)stuntMultiplier;
 				
 				HighscoreHandler highscoreHandler = FindObjectOfType(typeof(HighscoreHandler)) as HighscoreHandler;
 				
@@ -917,7 +912,7 @@ public class CharacterController : MonoBehaviour
 				
 				if (achievmentHandler != null)
 				{
-					achievmentHandler.MarkAchievmentAsDeserved(AchievmentList.Kind.stunts2 + ((int)mul - 1));
+					achievmentHandler.MarkAchievmentAsDeserved(AchievmentList.Kind.stunts2 + (stuntMultiplier - 1));
 				}
 			}
 
@@ -925,12 +920,12 @@ public class CharacterController : MonoBehaviour
 			{
 				// The node is set back to a fixed local pose because the stunt animation moves the
 				// mesh object.
-				obj.animation.Rewind(currentStunt);
-				obj.animation.Stop(currentStunt);
+				meshAni.animation.Rewind(currentStunt);
+				meshAni.animation.Stop(currentStunt);
 				currentStunt = string.Empty;
 				// set invisible bags on the right orientation (hide it after stunting)
-				obj.transform.localRotation = Quaternion.Euler(0.0f, 90.0f, 0.0f);
-				obj.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+				meshAni.transform.localRotation = Quaternion.Euler(0.0f, 90.0f, 0.0f);
+				meshAni.transform.localPosition = Vector3.zero;
 			}
 		}
 		
@@ -1001,10 +996,10 @@ public class CharacterController : MonoBehaviour
 		// player control.
 		if (groundedOnTerrain >= 0 || holdCharacterInAir == true || scenarioHandler.PlayerHasControl == false)
 		{
-			maxTimeInAirTimer.Restart();
+			timeInAirTimer.Restart();
 		}
 
-		float curTimeInAir = maxTimeInAirTimer.GetTotalTime();
+		float curTimeInAir = timeInAirTimer.GetTotalTime();
 
 		if (curTimeInAir >= maxTimeInAir)
 		{
@@ -1120,8 +1115,7 @@ public class CharacterController : MonoBehaviour
 				{
 					// The delay grows with upward speed; with the defaults, 12 gives 0 seconds and
 					// 24 gives (24 - 12) / 20 = 0.6 seconds.
-					float spanne = (rigidbody.velocity.y - soundFxSettings.yippeeMinVel) / soundFxSettings.yippeeDelayDiv;
-					yippeeDelayTimer = spanne;
+					yippeeDelayTimer = (rigidbody.velocity.y - soundFxSettings.yippeeMinVel) / soundFxSettings.yippeeDelayDiv;
 				}
 				else
 				{
@@ -1157,7 +1151,7 @@ public class CharacterController : MonoBehaviour
 			savedBags[i].useLimits = joint.useLimits;
 			savedBags[i].limits = joint.limits;
 			savedBags[i].breakForce = joint.breakForce;
-			savedBags[i].breakTorgue = joint.breakTorque;
+			savedBags[i].breakTorque = joint.breakTorque;
 		}
 	}
 
@@ -1191,7 +1185,7 @@ public class CharacterController : MonoBehaviour
 			joint.useLimits = savedBags[i].useLimits;
 			joint.limits = savedBags[i].limits;
 			joint.breakForce = savedBags[i].breakForce;
-			joint.breakTorque = savedBags[i].breakTorgue;
+			joint.breakTorque = savedBags[i].breakTorque;
 			joint.connectedBody = savedBags[i].connectedBody;
 			
 			bagLifes.bags[i].GetComponent<DisableWithTimer>().AbortTimer();
@@ -1289,7 +1283,7 @@ public class CharacterController : MonoBehaviour
 		bagLifes.bags[i].layer = LayerMask.NameToLayer("FallingBags");
 		bagLifes.bags[i].transform.parent = bagLifes.fallingBagsObject.transform;
 		
-		DisableWithTimer disWithTimer = bagLifes.bags[i].GetComponent<DisableWithTimer>() as DisableWithTimer;
+		DisableWithTimer disWithTimer = bagLifes.bags[i].GetComponent<DisableWithTimer>();
 		
 		if (disWithTimer != null)
 		{
@@ -1307,9 +1301,7 @@ public class CharacterController : MonoBehaviour
 
 		Vector3 terrainVec = terrainHandler.GetHillDirection(collision.transform.position.x);
 		Vector3 currentVec = lastDirection;
-		float rot = Vector3.Angle(terrainVec.normalized, currentVec.normalized);
-		
-		float abweichung = rot;
+		float abweichung = Vector3.Angle(terrainVec.normalized, currentVec.normalized);
 		if (abweichung < 0) abweichung *= -1.0f;
 		
 		// Maps the deviation angle from the hill to a slowdown share, clamped to 0..1 below. With
@@ -1326,12 +1318,12 @@ public class CharacterController : MonoBehaviour
 			eff = 1.0f;
 		}
 		
-		float velocity = rigidbody.velocity.magnitude;
+		float speed = rigidbody.velocity.magnitude;
 		// Scales the speed magnitude only; SetCharacterSpeed keeps the current direction and skips
 		// the change if the result falls below the auto-drive minimum.
-		velocity = velocity - velocity * eff;
+		speed = speed - speed * eff;
 		
-		SetCharacterSpeed(velocity);
+		SetCharacterSpeed(speed);
 	}
 
 	private void HandleSlowDownEffect()
@@ -1424,9 +1416,9 @@ public class CharacterController : MonoBehaviour
 
 		if (velMag <= maxSpeed.maxSpeed) return;
 
-		// Normalized direction vector
-		float change				= (maxSpeed.maxSpeed / velMag);
-		Vector3		newVel			= new Vector3(vel.x * change, vel.y * change, vel.z * change);
+		// The factor that brings the speed down to maxSpeed
+		float scale				= (maxSpeed.maxSpeed / velMag);
+		Vector3		newVel			= new Vector3(vel.x * scale, vel.y * scale, vel.z * scale);
 
 		rigidbody.velocity			= newVel;
 	}
@@ -1494,8 +1486,8 @@ public class CharacterController : MonoBehaviour
 		{
 			jamSfxTrigger = false;
 			honkSfxDelay = -1.0f;
-			destTrafficJamPos = new Vector3(0.0f, 0.0f, 0.0f);
-			destTrafficJamRot = new Vector3(0.0f, 0.0f, 0.0f);
+			destTrafficJamPos = Vector3.zero;
+			destTrafficJamRot = Vector3.zero;
 		}
 		
 		currentTrafficJamPos += (destTrafficJamPos - currentTrafficJamPos) * trafficJamSettings.smoothPosSpeed * Time.deltaTime;
@@ -1541,8 +1533,8 @@ public class CharacterController : MonoBehaviour
 		float		velMag		= vel.magnitude;
 		// A zero velocity makes this a division by zero, and the resulting NaN vector fails the
 		// magnitude test below, so the velocity is then left unchanged.
-		float		change		= (speed / velMag);
-		Vector3		newVel		= new Vector3(vel.x * change, vel.y * change, vel.z * change);
+		float		scale		= (speed / velMag);
+		Vector3		newVel		= new Vector3(vel.x * scale, vel.y * scale, vel.z * scale);
 
 		// The new velocity is applied only while auto-drive is active and only if it stays at or
 		// above minVelocities, so collisions and traffic jams never brake the car below that
@@ -1579,10 +1571,10 @@ public class CharacterController : MonoBehaviour
 
 		Vector3 velocity = rigidbody.velocity;
 	
-		float carHight = transform.position.y;
+		float carHeight = transform.position.y;
 		float terrainHeight = GetHeightOnTerrain();
 
-		float heightDif = carHight - terrainHeight;
+		float heightDif = carHeight - terrainHeight;
 		// A spring-like pull toward the ground that grows with height; at 10 units up with factor
 		// 1 it changes the y speed by 10 units per second each second.
 		velocity.y += heightDif * pushDown.pushFactor * -Time.deltaTime;
