@@ -392,7 +392,7 @@ public class ScenarioHandler : MonoBehaviour
 						highscoreHandler.FadeIn();
 					}
 					
-					ResturnToMainGame();
+					ReturnToMainGame();
 				}
 			break;
 			
@@ -400,7 +400,7 @@ public class ScenarioHandler : MonoBehaviour
 				if (sequenceTimer.GetTotalTime() >= scenarioscoreStartDelay)
 				{
 					// This local variable hides the storyHandler field in this stage.
-					StoryHandler storyHandler = (StoryHandler)FindObjectOfType (typeof (StoryHandler)) as StoryHandler;
+					StoryHandler storyHandler = FindObjectOfType (typeof (StoryHandler)) as StoryHandler;
 					
 					// display scenario score
 					if (highscoreHandler != null)
@@ -442,9 +442,9 @@ public class ScenarioHandler : MonoBehaviour
 							// any of them denies the achievement.
 							for (int i = 0; i < 3; i++)
 							{
-								float precentage = highscoreHandler.highscore.GetLevelscore(
+								float bagsOnRoof = highscoreHandler.highscore.GetLevelscore(
 									i, -1).bagsOnRoof;
-								if (precentage < 5f)
+								if (bagsOnRoof < 5f)
 								{
 									gotAllTheBags = false;
 									break;
@@ -464,7 +464,7 @@ public class ScenarioHandler : MonoBehaviour
 						storyHandler.HandleDoneScenarioscore();
 					}
 					
-					SavegameHandler savegameHandler = (SavegameHandler)FindObjectOfType (typeof (SavegameHandler)) as SavegameHandler;
+					SavegameHandler savegameHandler = FindObjectOfType (typeof (SavegameHandler)) as SavegameHandler;
 					if (savegameHandler != null)
 					{
 						savegameHandler.SaveSavegame();
@@ -498,12 +498,12 @@ public class ScenarioHandler : MonoBehaviour
 		// Particles are shifted by the same amount so clouds keep their place relative to the car.
 		// A car at x=500 and fly-in x=20 gives movedAmount.x=480.
 		Vector3 oldPosition = characterController.transform.position;
-		Vector3 levelHandlerPosition = new Vector3(
+		Vector3 flyInPosition = new Vector3(
 			terrainHandler.generator.levelHandler.Other.flyInPosition.x,
 			terrainHandler.generator.levelHandler.Other.flyInPosition.y,
 			oldPosition.z);
-		Vector3 movedAmount = oldPosition - levelHandlerPosition;
-		characterController.transform.position = levelHandlerPosition;
+		Vector3 movedAmount = oldPosition - flyInPosition;
+		characterController.transform.position = flyInPosition;
 		characterController.HoldCharacterInAir (false);
 		characterController.TransferMovements();
 		playerHasControl = true;
@@ -579,7 +579,7 @@ public class ScenarioHandler : MonoBehaviour
 	/// Re-enters at firstPart rather than init, so the new level skips setup, fade-in and the tap
 	/// prompt, and driving continues directly.
 	/// </summary>
-	void ResturnToMainGame()
+	void ReturnToMainGame()
 	{
 		sequenceTimer.Restart();
 		currentSequence = StorySequence.firstPart;
@@ -594,7 +594,7 @@ public class ScenarioHandler : MonoBehaviour
 		}
 		scenarioIsPlaying = false;
 		
-		StoryHandler storyHandler = (StoryHandler)FindObjectOfType (typeof (StoryHandler)) as StoryHandler;
+		StoryHandler storyHandler = FindObjectOfType (typeof (StoryHandler)) as StoryHandler;
 		if (storyHandler != null)
 		{
 			storyHandler.OnScenarioComplete();
@@ -605,17 +605,17 @@ public class ScenarioHandler : MonoBehaviour
 	{
 		if (achievmentHandler == null)
 		{
-			achievmentHandler = (AchievmentHandler)FindObjectOfType (typeof (AchievmentHandler)) as AchievmentHandler;
+			achievmentHandler = FindObjectOfType (typeof (AchievmentHandler)) as AchievmentHandler;
 		}
 		
 		if (storyHandler == null)
 		{
-			storyHandler = (StoryHandler)FindObjectOfType (typeof (StoryHandler)) as StoryHandler;
+			storyHandler = FindObjectOfType (typeof (StoryHandler)) as StoryHandler;
 		}
 		
 		if (highscoreHandler == null)
 		{
-			highscoreHandler = (HighscoreHandler)FindObjectOfType (typeof (HighscoreHandler)) as HighscoreHandler;
+			highscoreHandler = FindObjectOfType (typeof (HighscoreHandler)) as HighscoreHandler;
 		}
 	}
 	
