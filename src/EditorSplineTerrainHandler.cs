@@ -253,19 +253,19 @@ public class EditorSplineTerrainHandler : MonoBehaviour
     }
 
     // ---------------------------------------
-    private Vector3 ApproximateToPosition(Vector3 prevPoint, Vector3 nextPoint, float toPosX, int isRecursionCount, bool debug)
+    private Vector3 ApproximateToPosition(Vector3 prevPoint, Vector3 nextPoint, float toPosX, int recursionDepth, bool debug)
     {
         // With prev x=0 and next x=1, the first center is x=0.5; for toPosX 0.7 the search
         // continues on [0.5, 1].
         Vector3 centerPoint = prevPoint + (nextPoint - prevPoint) * 0.5f;
         if (debug == true)
             Debug.Log(centerPoint);
-        if (isRecursionCount >= options.approximateCount)
+        if (recursionDepth >= options.approximateCount)
             return (centerPoint);
 
         if (toPosX >= centerPoint.x)
-            return (ApproximateToPosition(centerPoint, nextPoint, toPosX, isRecursionCount + 1, debug));
-        return (ApproximateToPosition(prevPoint, centerPoint, toPosX, isRecursionCount + 1, debug));
+            return (ApproximateToPosition(centerPoint, nextPoint, toPosX, recursionDepth + 1, debug));
+        return (ApproximateToPosition(prevPoint, centerPoint, toPosX, recursionDepth + 1, debug));
 
     }
 
@@ -301,36 +301,36 @@ public class EditorSplineTerrainHandler : MonoBehaviour
             Vector3 nextPoint = splinemap.m_points[a + 1].m_point;
             Vector3 nextV = nextPoint - point;
 
-            Vector3 PrevV05 = point + prevV * 0.5f;
-            Vector3 NextV05 = point + nextV * 0.5f;
+            Vector3 prevMidpoint = point + prevV * 0.5f;
+            Vector3 nextMidpoint = point + nextV * 0.5f;
 
             // Runs when a handle reaches past the midpoint toward its neighbour in x, which could
             // make the curve fold back.
-            if (prev.x <= PrevV05.x || next.x >= NextV05.x)
+            if (prev.x <= prevMidpoint.x || next.x >= nextMidpoint.x)
             {
-                    Vector3 bigV = new Vector3();
-                    Vector3 bigVPoint = new Vector3();
+                    Vector3 closerHandle = new Vector3();
+                    Vector3 closerMidpoint = new Vector3();
                     if (prevV.sqrMagnitude < nextV.sqrMagnitude)
                     {
-                        bigV = -prevRaw;
-                        bigVPoint = point - prevV * 0.5f;
+                        closerHandle = -prevRaw;
+                        closerMidpoint = point - prevV * 0.5f;
                     }
                     else
                     {
-                        bigV = nextRaw;
-                        bigVPoint = NextV05;
+                        closerHandle = nextRaw;
+                        closerMidpoint = nextMidpoint;
                     }
-                    Vector3 sp = bigVPoint - point;
+                    Vector3 toCloserMidpoint = closerMidpoint - point;
                     // Ratio of the x distance to the closer neighbour's midpoint over the handle's
                     // x. Example: midpoint 1.0 away and handle x 2.0 gives 0.5, so both handles
                     // are halved.
-                    float mult = sp.x / bigV.x;
+                    float handleScale = toCloserMidpoint.x / closerHandle.x;
                     // Handles are only shortened, never lengthened, and both are scaled by the
                     // same factor so their direction stays as it was.
-                    if (mult < 1)
+                    if (handleScale < 1)
                     {
-                        points[a].m_prevctrl = prevRaw * mult;
-                        points[a].m_nextctrl = nextRaw * mult;
+                        points[a].m_prevctrl = prevRaw * handleScale;
+                        points[a].m_nextctrl = nextRaw * handleScale;
                     }
             }
 
@@ -378,7 +378,7 @@ public class EditorSplineTerrainHandler : MonoBehaviour
                 // distance since the last added point reaches hillStretch.x.
                 if (lastDir != tDir || diffPrevX >= generator.levelHandler.Common.hillStretch.x)
                 {
-                    splinemap.AppendPoint(new Vector3(point.x, point.y, point.z), BaseSpline.SplinePointType.Smooth);
+                    splinemap.AppendPoint(point, BaseSpline.SplinePointType.Smooth);
                     lastDir = tDir;
                     lastPoint = point;
                 }
@@ -391,7 +391,7 @@ public class EditorSplineTerrainHandler : MonoBehaviour
         List<Surfacepoint> lastPoints = lastPart.terrainInfo.surfacepoints;
         Vector2 lLastPoint = lastPoints[lastPoints.Count - 2].point;
         Vector3 lastLastPoint = lastPart.terrainInfo.startPosition + new Vector3(lLastPoint.x, lLastPoint.y, 0.0f);
-        splinemap.AppendPoint(new Vector3(lastLastPoint.x, lastLastPoint.y, lastLastPoint.z), BaseSpline.SplinePointType.Smooth);
+        splinemap.AppendPoint(lastLastPoint, BaseSpline.SplinePointType.Smooth);
 
         splinemap.Build();
 
@@ -410,9 +410,9 @@ public class EditorSplineTerrainHandler : MonoBehaviour
     {
         if (splineComp == null)
         {
-            BezierSplineComponent ts = gameObject.GetComponent<BezierSplineComponent>();
-            if (ts != null)
-                splineComp = ts;
+            BezierSplineComponent existingComponent = gameObject.GetComponent<BezierSplineComponent>();
+            if (existingComponent != null)
+                splineComp = existingComponent;
             else
                 splineComp = gameObject.AddComponent<BezierSplineComponent>();
         }
@@ -484,10 +484,10 @@ public class EditorSplineTerrainHandler : MonoBehaviour
             terrainObjects[a] = Global.CreateEmptyGameObject(gameObject, "Terrain_" + (a + 1).ToString());
             SceneTerrainPart sceneTerrainPart = terrainObjects[a].AddComponent<SceneTerrainPart>();
             terrainObjects[a].AddComponent<MeshFilter>();
-            MeshRenderer terrainMesh = terrainObjects[a].AddComponent<MeshRenderer>();
+            MeshRenderer terrainRenderer = terrainObjects[a].AddComponent<MeshRenderer>();
             MeshCollider terrainCollider = terrainObjects[a].AddComponent<MeshCollider>();
             sceneTerrainPart.sceneTerrainIndex = a;
-            terrainMesh.material = generator.levelHandler.Common.material;
+            terrainRenderer.material = generator.levelHandler.Common.material;
             terrainCollider.material = generator.terrainPhysicMaterial;
 
             // withMesh true assigns the meshes generated for each part directly.
@@ -521,15 +521,15 @@ public class EditorSplineTerrainHandler : MonoBehaviour
         
         if (withMesh == false)
         {
-            Mesh temp = terrainMesh.sharedMesh;
+            Mesh existingMesh = terrainMesh.sharedMesh;
             terrainMesh.sharedMesh = null;
-            temp.Clear();
-            temp.vertices = tPart.mesh.vertices;
-            temp.triangles = tPart.mesh.triangles;
-            temp.normals = tPart.mesh.normals;
-            temp.uv = tPart.mesh.uvs;
-            temp.tangents = tPart.mesh.tangents;
-            terrainMesh.mesh = temp;
+            existingMesh.Clear();
+            existingMesh.vertices = tPart.mesh.vertices;
+            existingMesh.triangles = tPart.mesh.triangles;
+            existingMesh.normals = tPart.mesh.normals;
+            existingMesh.uv = tPart.mesh.uvs;
+            existingMesh.tangents = tPart.mesh.tangents;
+            terrainMesh.mesh = existingMesh;
         }
         else
         {
@@ -538,12 +538,12 @@ public class EditorSplineTerrainHandler : MonoBehaviour
 
         if (withMesh == false)
         {
-            Mesh temp = terrainCollider.sharedMesh;
+            Mesh existingMesh = terrainCollider.sharedMesh;
             terrainCollider.sharedMesh = null;
-            temp.Clear();
-            temp.vertices = tPart.colliderMesh.vertices;
-            temp.triangles = tPart.colliderMesh.triangles;
-            terrainCollider.sharedMesh = temp;
+            existingMesh.Clear();
+            existingMesh.vertices = tPart.colliderMesh.vertices;
+            existingMesh.triangles = tPart.colliderMesh.triangles;
+            terrainCollider.sharedMesh = existingMesh;
         }
         else
         {

@@ -146,9 +146,9 @@ public class EditorTerrainHandler : MonoBehaviour
         // same, since count changes set updateTerrain instead.
         for (int i = 0; i < terrainCount; i++)
         {
-            MeshRenderer terrainMesh = terrainObjects[i].GetComponent<MeshRenderer>();
+            MeshRenderer terrainRenderer = terrainObjects[i].GetComponent<MeshRenderer>();
             MeshCollider terrainCollider = terrainObjects[i].GetComponent<MeshCollider>();
-            terrainMesh.material = generator.levelHandler.Common.material;
+            terrainRenderer.material = generator.levelHandler.Common.material;
             terrainCollider.material = generator.terrainPhysicMaterial;
 
             AttachNewTerrainPart(terrainObjects[i], i, false);
@@ -178,10 +178,10 @@ public class EditorTerrainHandler : MonoBehaviour
             terrainObjects[i] = Global.CreateEmptyGameObject(gameObject, "Terrain_" + (i + 1).ToString());
             SceneTerrainPart sceneTerrainPart = terrainObjects[i].AddComponent<SceneTerrainPart>();
             terrainObjects[i].AddComponent<MeshFilter>();
-            MeshRenderer terrainMesh = terrainObjects[i].AddComponent<MeshRenderer>();
+            MeshRenderer terrainRenderer = terrainObjects[i].AddComponent<MeshRenderer>();
             MeshCollider terrainCollider = terrainObjects[i].AddComponent<MeshCollider>();
             sceneTerrainPart.sceneTerrainIndex = i;
-            terrainMesh.material = generator.levelHandler.Common.material;
+            terrainRenderer.material = generator.levelHandler.Common.material;
             terrainCollider.material = generator.terrainPhysicMaterial;
 
             AttachNewTerrainPart(terrainObjects[i], i, true);
@@ -196,9 +196,9 @@ public class EditorTerrainHandler : MonoBehaviour
             ResourceManager resourceManager = FindObjectOfType(typeof(ResourceManager)) as ResourceManager;
             if (resourceManager != null)
             {
-                GameObject loadedLevelObject = generator.levelHandler.Common.levelObjectsPrefab;
-                if (loadedLevelObject != null)
-                    levelObjects = Global.InstantiateObject(loadedLevelObject, null, "LevelObjects");
+                GameObject levelObjectsPrefab = generator.levelHandler.Common.levelObjectsPrefab;
+                if (levelObjectsPrefab != null)
+                    levelObjects = Global.InstantiateObject(levelObjectsPrefab, null, "LevelObjects");
                 else
                     Debug.LogWarning("TerrainHandler.ResetForNewLevel(): LevelObjectsPrefab in TerrainLevel is null. No Objects in this Level.");
             }
@@ -232,15 +232,15 @@ public class EditorTerrainHandler : MonoBehaviour
             // Writes the new data into the existing mesh, so objects are updated without new Mesh
             // instances. The collider mesh is reassigned after the data is written, so the
             // collider picks up the new shape.
-            Mesh temp = terrainMesh.sharedMesh;
+            Mesh existingMesh = terrainMesh.sharedMesh;
             terrainMesh.sharedMesh = null;
-            temp.Clear();
-            temp.vertices = tPart.mesh.vertices;
-            temp.triangles = tPart.mesh.triangles;
-            temp.normals = tPart.mesh.normals;
-            temp.uv = tPart.mesh.uvs;
-            temp.tangents = tPart.mesh.tangents;
-            terrainMesh.mesh = temp;
+            existingMesh.Clear();
+            existingMesh.vertices = tPart.mesh.vertices;
+            existingMesh.triangles = tPart.mesh.triangles;
+            existingMesh.normals = tPart.mesh.normals;
+            existingMesh.uv = tPart.mesh.uvs;
+            existingMesh.tangents = tPart.mesh.tangents;
+            terrainMesh.mesh = existingMesh;
         }
         else
         {
@@ -249,12 +249,12 @@ public class EditorTerrainHandler : MonoBehaviour
 
         if (withMesh == false)
         {
-            Mesh temp = terrainCollider.sharedMesh;
+            Mesh existingMesh = terrainCollider.sharedMesh;
             terrainCollider.sharedMesh = null;
-            temp.Clear();
-            temp.vertices = tPart.colliderMesh.vertices;
-            temp.triangles = tPart.colliderMesh.triangles;
-            terrainCollider.sharedMesh = temp;
+            existingMesh.Clear();
+            existingMesh.vertices = tPart.colliderMesh.vertices;
+            existingMesh.triangles = tPart.colliderMesh.triangles;
+            terrainCollider.sharedMesh = existingMesh;
         }
         else
         {

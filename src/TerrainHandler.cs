@@ -180,10 +180,10 @@ public class TerrainHandler : MonoBehaviour
 		ResourceManager resourceManager = FindObjectOfType(typeof(ResourceManager)) as ResourceManager;
 		if (resourceManager != null)
 		{
-			GameObject loadedLevelObject = generator.levelHandler.Common.levelObjectsPrefab;
-			if (loadedLevelObject != null)
+			GameObject levelObjectsPrefab = generator.levelHandler.Common.levelObjectsPrefab;
+			if (levelObjectsPrefab != null)
 			{
-				levelObjects = Global.InstantiateObject(loadedLevelObject, null, "LevelObjects");
+				levelObjects = Global.InstantiateObject(levelObjectsPrefab, null, "LevelObjects");
 				levelObjects.SetActiveRecursively(true);
 			}
 			else
