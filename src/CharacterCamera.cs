@@ -104,29 +104,29 @@ public class CharacterCamera : MonoBehaviour {
     TransferCameraPositionToBackground();
 	}
 
-	public void ChangeCameraMode(CameraMode newZoomMode, bool force = false) {
+	public void ChangeCameraMode(CameraMode newCameraMode, bool force = false) {
     // force sets the fade straight to 1, so the new mode shows at once and the previous mode is
     // not sampled.
     currentCameraFade = force ? 1.0f : 0.0f;
     isFadingCameraMode = true;
 
     // Pairs not listed here keep the speed of the previous change.
-    if (currentCameraMode == CameraMode.start && newZoomMode == CameraMode.main) {
+    if (currentCameraMode == CameraMode.start && newCameraMode == CameraMode.main) {
       currentFadeSpeed = fadeSpeeds.startToMain;
-    } else if (currentCameraMode == CameraMode.fly && newZoomMode == CameraMode.first) {
+    } else if (currentCameraMode == CameraMode.fly && newCameraMode == CameraMode.first) {
       currentFadeSpeed = fadeSpeeds.flyToFirst;
-    } else if (currentCameraMode == CameraMode.main && newZoomMode == CameraMode.end) {
+    } else if (currentCameraMode == CameraMode.main && newCameraMode == CameraMode.end) {
       currentFadeSpeed = fadeSpeeds.mainToLast;
-    } else if (currentCameraMode == CameraMode.end && newZoomMode == CameraMode.fly) {
+    } else if (currentCameraMode == CameraMode.end && newCameraMode == CameraMode.fly) {
       currentFadeSpeed = fadeSpeeds.lastToFly;
-    } else if (currentCameraMode == CameraMode.fly && newZoomMode == CameraMode.main) {
+    } else if (currentCameraMode == CameraMode.fly && newCameraMode == CameraMode.main) {
       currentFadeSpeed = fadeSpeeds.flyToMain;
     }
 
     // Saved so UpdateCameraPosition can blend from the old setup; calling this again mid-fade
     // restarts the blend from the old mode's current pose, which can jump.
     prevCameraMode = currentCameraMode;
-    currentCameraMode = newZoomMode;
+    currentCameraMode = newCameraMode;
 	}
 
   /// <summary>
@@ -245,11 +245,8 @@ public class CharacterCamera : MonoBehaviour {
   }
 
   private void GetStartCameraTransform (out Vector3 destPos, out Vector3 destLookAt) {
-    var pos = characterController.transform.position + this.startCamera.pos;
-    var lookAt = characterController.transform.position + this.startCamera.lookAt;
-
-    destPos = pos;
-    destLookAt = lookAt;
+    destPos = characterController.transform.position + this.startCamera.pos;
+    destLookAt = characterController.transform.position + this.startCamera.lookAt;
   }
 
   private void GetFirstCameraTransform (out Vector3 destPos, out Vector3 destLookAt) {
@@ -267,24 +264,24 @@ public class CharacterCamera : MonoBehaviour {
     this.lastEndCameraZeroHeight = groundLocalHeight;
     var onLocalGround = new Vector3(playerPosition.x, groundLocalHeight, 0);
 
-    var finalPos = characterController.transform.position + firstCamera.flyPos;
-    var finalLookAt = characterController.transform.position + firstCamera.flyLookAt;
+    var flyFramePos = characterController.transform.position + firstCamera.flyPos;
+    var flyFrameLookAt = characterController.transform.position + firstCamera.flyLookAt;
 
-    var targetPos = onLocalGround + this.firstCamera.groundPos;
-    var targetLookAt = onLocalGround + this.firstCamera.groundLookAt;
+    var groundFramePos = onLocalGround + this.firstCamera.groundPos;
+    var groundFrameLookAt = onLocalGround + this.firstCamera.groundLookAt;
 
     var cameraPos = new Vector3();
     var cameraLookAt = new Vector3();
 
     // currentFade 0 is the rider-following fly framing, 1 the ground-anchored framing; SmoothStep
     // eases both ends.
-    cameraPos.x = Mathf.SmoothStep(finalPos.x, targetPos.x, firstCamera.currentFade);
-    cameraPos.y = Mathf.SmoothStep(finalPos.y, targetPos.y, firstCamera.currentFade);
-    cameraPos.z = Mathf.SmoothStep(finalPos.z, targetPos.z, firstCamera.currentFade);
+    cameraPos.x = Mathf.SmoothStep(flyFramePos.x, groundFramePos.x, firstCamera.currentFade);
+    cameraPos.y = Mathf.SmoothStep(flyFramePos.y, groundFramePos.y, firstCamera.currentFade);
+    cameraPos.z = Mathf.SmoothStep(flyFramePos.z, groundFramePos.z, firstCamera.currentFade);
 
-    cameraLookAt.x = Mathf.SmoothStep(finalLookAt.x, targetLookAt.x, firstCamera.currentFade);
-    cameraLookAt.y = Mathf.SmoothStep(finalLookAt.y, targetLookAt.y, firstCamera.currentFade);
-    cameraLookAt.z = Mathf.SmoothStep(finalLookAt.z, targetLookAt.z, firstCamera.currentFade);
+    cameraLookAt.x = Mathf.SmoothStep(flyFrameLookAt.x, groundFrameLookAt.x, firstCamera.currentFade);
+    cameraLookAt.y = Mathf.SmoothStep(flyFrameLookAt.y, groundFrameLookAt.y, firstCamera.currentFade);
+    cameraLookAt.z = Mathf.SmoothStep(flyFrameLookAt.z, groundFrameLookAt.z, firstCamera.currentFade);
 
     // not smooth camera, since this is already smoothed
     destPos = cameraPos;
@@ -299,19 +296,13 @@ public class CharacterCamera : MonoBehaviour {
     this.lastEndCameraZeroHeight = groundLocalHeight; // Save for later use
     var onGround = new Vector3(playerPosition.x, groundLocalHeight, 0);
 
-    var resultPos = onGround + this.endCamera.pos;
-    var resultLookAt = onGround + this.endCamera.lookAt;
-
-    destPos = resultPos;
-    destLookAt = resultLookAt;
+    destPos = onGround + this.endCamera.pos;
+    destLookAt = onGround + this.endCamera.lookAt;
   }
 
   private void GetFlyCameraTransform (out Vector3 destPos, out Vector3 destLookAt) {
-    var pos = characterController.transform.position + this.flyCamera.pos;
-    var lookAt = characterController.transform.position + this.flyCamera.lookAt;
-
-    destPos = pos;
-    destLookAt = lookAt;
+    destPos = characterController.transform.position + this.flyCamera.pos;
+    destLookAt = characterController.transform.position + this.flyCamera.lookAt;
   }
 
 	private void GetMainCameraTransform (out Vector3 destPos, out Vector3 destLookAt) {

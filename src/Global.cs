@@ -259,11 +259,11 @@ public class Global
 		if (destList.Count <= 1)
 			return;
 
-		int lastIndex = destList.Count;
-		int count = destList.Count / 2;
-		for (int i = 0; i < count; ++i)
+		int length = destList.Count;
+		int halfCount = destList.Count / 2;
+		for (int i = 0; i < halfCount; ++i)
 		{
-			int j = lastIndex - i - 1;
+			int j = length - i - 1;
 
 			T tmp = destList[i];
 			destList[i] = destList[j];
@@ -278,11 +278,11 @@ public class Global
 		if (destArray.Length <= 1)
 			return;
 
-		int lastIndex = destArray.Length;
-		int count = destArray.Length / 2;
-		for (int i = 0; i < count; ++i)
+		int length = destArray.Length;
+		int halfCount = destArray.Length / 2;
+		for (int i = 0; i < halfCount; ++i)
 		{
-			int j = lastIndex - i - 1;
+			int j = length - i - 1;
 
 			T tmp = destArray[i];
 			destArray[i] = destArray[j];
@@ -294,10 +294,10 @@ public class Global
 	{
 		try
 		{
-			foreach (T variable in System.Enum.GetValues(typeof(T)))
+			foreach (T enumValue in System.Enum.GetValues(typeof(T)))
 			{
-				if (enumValueString == variable.ToString())
-					return variable;
+				if (enumValueString == enumValue.ToString())
+					return enumValue;
 			}
 
 			Debug.Log("Global.GetEnumValueByString(): The value '" + enumValueString + "' wasn't found in this enum.");
