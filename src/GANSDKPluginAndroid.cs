@@ -31,12 +31,12 @@ public class GANSDKPluginAndroid : MonoBehaviour {
 	/// Registers GAN SDK with publisher identifier.
 	/// </summary>
 	/// <param name="publisherId">Publisher identifier.</param>
-	public static void registerWithPublisherID( string publisherId, string handlerClassname)
+	public static void registerWithPublisherID( string publisherId, string handlerObjectName)
     {
 		// Each call invokes a static Java method by name, so every string must match the native
-		// method exactly. handlerClassname is the GameObject name that GANSdkPlugin passes along
+		// method exactly. handlerObjectName is the GameObject name that GANSdkPlugin passes along
 		// for callbacks.
-		GANSdkUnity.CallStatic("registerWithPublisherID", publisherId, handlerClassname);
+		GANSdkUnity.CallStatic("registerWithPublisherID", publisherId, handlerObjectName);
     }
 
 	/// <summary>

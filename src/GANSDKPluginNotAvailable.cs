@@ -12,7 +12,7 @@ public class GANSDKPluginNotAvailable : MonoBehaviour {
 	/// Registers GAN SDK with publisher identifier.
 	/// </summary>
 	/// <param name="publisherId">Publisher identifier.</param>
-	public static void registerWithPublisherID( string publisherId, string handlerClassname)
+	public static void registerWithPublisherID( string publisherId, string handlerObjectName)
     {
 		// Every entry point logs an error, so calls made on an unsupported platform show up in the
 		// console.
@@ -20,7 +20,7 @@ public class GANSDKPluginNotAvailable : MonoBehaviour {
 
 		// The object found here is kept so later calls can reply to it. If registration never ran
 		// or no object has this name, later calls send nothing.
-		handlerGameObject = GameObject.Find( handlerClassname );
+		handlerGameObject = GameObject.Find( handlerObjectName );
 		if( handlerGameObject != null ){
 			// SendMessage defaults to RequireReceiver, so an object that lacks this method logs an
 			// error.

@@ -6,9 +6,9 @@ public class IndestructibleDominatingGameObject : MonoBehaviour
 	/// <summary>
 	/// Static, so the forced allocation and collection happen once per process, not once per scene.
 	/// </summary>
-	private static bool gcFucked = false;
+	private static bool gcWasForced = false;
 
-	private bool isDominantingGameObject = false;
+	private bool isDominatingGameObject = false;
 	private byte[,,] mTemp;
 	
 	private bool isRegistered = false;
@@ -21,11 +21,11 @@ public class IndestructibleDominatingGameObject : MonoBehaviour
 	/// </summary>
 	private bool skipNext = false;
 
-	private int interstitialCacher = 0;
+	private int framesSinceCacheCheck = 0;
 	
 	public bool IsDominatingGameObject
 	{
-		get { return isDominantingGameObject; }
+		get { return isDominatingGameObject; }
 	}
 
 	IEnumerator Unload()
@@ -61,27 +61,27 @@ public class IndestructibleDominatingGameObject : MonoBehaviour
 
 	void Update()
 	{
-		this.interstitialCacher++;
+		this.framesSinceCacheCheck++;
 		// 1200 frames, about 20 seconds at 60 fps; depends on frame rate, not on time.
-		if (this.interstitialCacher > 20 * 60)
+		if (this.framesSinceCacheCheck > 20 * 60)
 		{
 			if (!ChartboostAndroid.hasCachedInterstitial())
 			{
 				ChartboostAndroid.cacheInterstitial();
 			}
-			this.interstitialCacher = 0;
+			this.framesSinceCacheCheck = 0;
 		}
 	}
 	
 	void Awake()
 	{
 		// force a garbage collection only once (on the first start)
-		if (!gcFucked)
+		if (!gcWasForced)
 		{
 			// 1024*1024*20 bytes = 20 MB, allocated only so the next collection has something to
 			// free.
 			mTemp = new byte[1024, 1024, 20];
-			gcFucked = true;
+			gcWasForced = true;
 			StartCoroutine(Unload());
 		}
 
@@ -145,11 +145,11 @@ public class IndestructibleDominatingGameObject : MonoBehaviour
 			// The first instance alive survives scene loads; later scenes containing a copy
 			// destroy that copy.
 			DontDestroyOnLoad(gameObject);
-			this.isDominantingGameObject = true;
+			this.isDominatingGameObject = true;
 		}
 
 		// if there's a prior instance when loading the startup level, don't keep this one alive
-		if (!this.isDominantingGameObject)
+		if (!this.isDominatingGameObject)
 		{
 			// Immediate destruction keeps the copy from reaching Start, so the SDKs are not
 			// initialised twice.
