@@ -1417,7 +1417,7 @@ public class CharacterController : MonoBehaviour
 		if (velMag <= maxSpeed.maxSpeed) return;
 
 		// The factor that brings the speed down to maxSpeed
-		float scale				= (maxSpeed.maxSpeed / velMag);
+		float scale					= (maxSpeed.maxSpeed / velMag);
 		Vector3		newVel			= new Vector3(vel.x * scale, vel.y * scale, vel.z * scale);
 
 		rigidbody.velocity			= newVel;
