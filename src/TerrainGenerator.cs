@@ -34,7 +34,7 @@ public class TerrainGenerator : MonoBehaviour
 		// InitBackgroundPerlinNoise. Builds three consecutive parts starting at
 		// fromTerrainPartIndex, with no colliders.
 		TerrainPart[] terrainParts = new TerrainPart[3];
-		for(int i = 0; i < 3; i++)
+		for(int i = 0; i < terrainParts.Length; i++)
 		{
 			TerrainPart terrainPart = new TerrainPart();
 
@@ -150,7 +150,7 @@ public class TerrainGenerator : MonoBehaviour
 		{
 			// The chosen seed is written back to the settings, so anything reading them later sees
 			// the seed actually used.
-			levelHandler.Common.terrainSeed.seed = (int)Random.Range(levelHandler.Common.terrainSeed.randomMinSeed, levelHandler.Common.terrainSeed.randomMaxSeed);
+			levelHandler.Common.terrainSeed.seed = Random.Range(levelHandler.Common.terrainSeed.randomMinSeed, levelHandler.Common.terrainSeed.randomMaxSeed);
 		}
 
 		perlinNoise.seed	= levelHandler.Common.terrainSeed.seed;
@@ -274,19 +274,19 @@ public class TerrainGenerator : MonoBehaviour
     	MeshInfo			meshInfo		= new MeshInfo();
     	// Fixed normal for the bottom vertices on mobile: (0, 0.66, -1) normalised, about (0,
     	// 0.55, -0.83).
-    	Vector3				surfaceNormal	= (-Vector3.forward + Vector3.up * 0.66f).normalized;
+    	Vector3				bottomNormal	= (-Vector3.forward + Vector3.up * 0.66f).normalized;
 
     	bool				isMobileDevice	= Global.IsMobileDevice();
 
-    	Vector2				textureMeshSize	= GetTextureDimension();
-    	float				textureRatioX	= textureMeshSize.x / textureMeshSize.y;
-    	float				singleMeshSizeX	= isBackground ? levelHandler.Background.meshSegments : levelHandler.Common.meshSegments;
-    	float				uvDeltaX		= textureRatioX / singleMeshSizeX;
+    	Vector2				textureSize		= GetTextureDimension();
+    	float				textureRatioX	= textureSize.x / textureSize.y;
+    	float				segmentCount	= isBackground ? levelHandler.Background.meshSegments : levelHandler.Common.meshSegments;
+    	float				uvDeltaX		= textureRatioX / segmentCount;
 
     	float				textureScale	= (isBackground) ? levelHandler.Common.background.textureScale : levelHandler.Common.textureScale;
     	// The vertical texture extent is the texture scale divided by the mesh's width-to-height
     	// ratio. A scale of 1 with a 20 x 5 mesh gives 0.25.
-    	float				mobileDensity	= textureScale / ((isBackground ? levelHandler.Background.meshDimension.x / levelHandler.Background.meshDimension.y : levelHandler.Common.meshDimension.x / levelHandler.Common.meshDimension.y));
+    	float				textureExtentV	= textureScale / ((isBackground ? levelHandler.Background.meshDimension.x / levelHandler.Background.meshDimension.y : levelHandler.Common.meshDimension.x / levelHandler.Common.meshDimension.y));
     	Vector2				meshSize		= isBackground ? levelHandler.Background.meshDimension : levelHandler.Common.meshDimension;
     	
 		int					divider			= (isBackground) ? 1 : 2;
@@ -333,8 +333,8 @@ public class TerrainGenerator : MonoBehaviour
 			float u	= uvDeltaX * surfacePointIndex * textureScale;
 
 			meshInfo.uvs[vertexIndex]		= new Vector2(u, 0);
-			// v is 0 on the surface and -mobileDensity on the bottom edge, one mesh height below.
-			meshInfo.uvs[vertexIndex + 1]	= new Vector2(u, -mobileDensity);
+			// v is 0 on the surface and -textureExtentV on the bottom edge, one mesh height below.
+			meshInfo.uvs[vertexIndex + 1]	= new Vector2(u, -textureExtentV);
 
 			Vector3 prevV			= new Vector3(surfacepoints[surfacePointIndex - 1].point.x, surfacepoints[surfacePointIndex - 1].point.y, 0.0f);
 			Vector3 nextV			= new Vector3(surfacepoints[surfacePointIndex + 1].point.x, surfacepoints[surfacePointIndex + 1].point.y, 0.0f);
@@ -345,11 +345,11 @@ public class TerrainGenerator : MonoBehaviour
 			// slope goes into the tangents, with w = -1.
 			if (isMobileDevice)
 			{
-				Vector3 surfaceNormal1	= Vector3.Cross(tangentVector, -Vector3.forward).normalized;
+				Vector3 slopeNormal		= Vector3.Cross(tangentVector, -Vector3.forward).normalized;
 
 				// The top normal is the slope normal blended 60 percent toward -Z.
-				meshInfo.normals[vertexIndex]		= Vector3.Lerp(surfaceNormal1, -Vector3.forward, 0.6f).normalized;
-				meshInfo.normals[vertexIndex + 1]	= surfaceNormal;
+				meshInfo.normals[vertexIndex]		= Vector3.Lerp(slopeNormal, -Vector3.forward, 0.6f).normalized;
+				meshInfo.normals[vertexIndex + 1]	= bottomNormal;
 			}
 			else
 			{
@@ -473,7 +473,7 @@ public class TerrainGenerator : MonoBehaviour
 		float downMeshSegmentHeight					= (levelHandler.FirstPart.upValue / levelHandler.Common.meshSegments) * -1;
 		float xDelta								= levelHandler.Common.meshDimension.x / levelHandler.Common.meshSegments;
 		
-		float totalFunctionalLengthInPercent		= levelHandler.Common.meshDimension.x * levelHandler.FirstPart.numberOfTerrainParts;
+		float totalFunctionalLength					= levelHandler.Common.meshDimension.x * levelHandler.FirstPart.numberOfTerrainParts;
 		
 		float x										= totalTerrain[levelHandler.GetIndexOfMainPart()].terrainInfo.startPosition.x - ((levelHandler.FirstPart.numberOfTerrainParts - linearTerrainIndex - 1) * levelHandler.Common.meshDimension.x);
 
@@ -481,17 +481,17 @@ public class TerrainGenerator : MonoBehaviour
 		float hillDirYPos							= yPosDelta;
 		float currentHillDirYPos					= -yPosDelta;
 
-		for (int meshSegementIndex = -1; meshSegementIndex <= levelHandler.Common.meshSegments + 1; ++meshSegementIndex)
+		for (int meshSegmentIndex = -1; meshSegmentIndex <= levelHandler.Common.meshSegments + 1; ++meshSegmentIndex)
 		{
 			Surfacepoint surfacepoint	= new Surfacepoint();
 
 			//X (Distance)
-			float xPos					= x - (xDelta * meshSegementIndex);
+			float xPos					= x - (xDelta * meshSegmentIndex);
 
-			float xPosFromRightSide		= (xPos - totalFunctionalLengthInPercent) * -1;
+			float xPosFromRightSide		= (xPos - totalFunctionalLength) * -1;
 			
-			float lengthDeltaUp			= (xPos / totalFunctionalLengthInPercent) / (levelHandler.FirstPart.lengthOfUpDirection / 100);
-			float lengthDeltaFadeIn		= (xPosFromRightSide / totalFunctionalLengthInPercent) / (levelHandler.MainPart.lengthOfHillFadeIn / 100);
+			float lengthDeltaUp			= (xPos / totalFunctionalLength) / (levelHandler.FirstPart.lengthOfUpDirection / 100);
+			float lengthDeltaFadeIn		= (xPosFromRightSide / totalFunctionalLength) / (levelHandler.MainPart.lengthOfHillFadeIn / 100);
 
 			if (lengthDeltaUp < 0)
 			{
@@ -514,7 +514,7 @@ public class TerrainGenerator : MonoBehaviour
 			float yPos					= 0;
 			// Segment -1 sits one slope step away and segment 0 gets yPos 0, so segment 0's
 			// zeroHeight equals part i+1's point 1 zeroHeight.
-			if (meshSegementIndex < 0)
+			if (meshSegmentIndex < 0)
 			{
 				yPos	= currentHillDirYPos;
 			}
@@ -542,7 +542,7 @@ public class TerrainGenerator : MonoBehaviour
 			perlinNoise.min	= Mathf.SmoothStep(oldPerlinMin, 0.0f, lengthDeltaFadeIn);
 			perlinNoise.max	= Mathf.SmoothStep(oldPerlinMax, 0.0f, lengthDeltaFadeIn);
 
-			float tempXPos						= (levelHandler.Common.meshDimension.x - (xDelta * meshSegementIndex));
+			float tempXPos						= (levelHandler.Common.meshDimension.x - (xDelta * meshSegmentIndex));
 			float yPosByPerlin					= perlinNoise.Generate((deltaPos + tempXPos) / levelHandler.Common.hillStretch.x + levelHandler.Common.terrainSeed.offset);
 
 			//Assign the surface point
@@ -577,15 +577,15 @@ public class TerrainGenerator : MonoBehaviour
 
 		float deltaPos								= levelHandler.Common.meshDimension.x * terrainPartIndex;
 
-		float totalFunctionalLengthInPercent		= levelHandler.FirstPart.numberOfTerrainParts * levelHandler.Common.meshDimension.x;
-		float lengthOfFlatBeginning					= (totalFunctionalLengthInPercent) / 100 * levelHandler.FirstPart.lengthOfFlatBeginning;
+		float totalFunctionalLength					= levelHandler.FirstPart.numberOfTerrainParts * levelHandler.Common.meshDimension.x;
+		float lengthOfFlatBeginning					= (totalFunctionalLength) / 100 * levelHandler.FirstPart.lengthOfFlatBeginning;
 
-		for (int meshSegementIndex = -1; meshSegementIndex <= levelHandler.Common.meshSegments + 1; ++meshSegementIndex)
+		for (int meshSegmentIndex = -1; meshSegmentIndex <= levelHandler.Common.meshSegments + 1; ++meshSegmentIndex)
 		{
 			Surfacepoint surfacepoint	= new Surfacepoint();
 
 			//X (Distance)
-			float x						= (levelHandler.Common.meshDimension.x / levelHandler.Common.meshSegments) * meshSegementIndex;
+			float x						= (levelHandler.Common.meshDimension.x / levelHandler.Common.meshSegments) * meshSegmentIndex;
 			
 			//Y (Height) by PerlinNoise
 			float flatOffset			= (levelHandler.FirstPart.isFlat) ? -levelHandler.Common.meshDimension.x : 0.0f;
@@ -594,7 +594,7 @@ public class TerrainGenerator : MonoBehaviour
 	        // and reaches 1 at the section's end. Example: 2 parts of width 20 (40 in total) with
 	        // 25 percent flat stay flat up to 10; at distance 25, interpol is 0.5 and the
 	        // amplitude is half.
-	        float interpol				= (tempXPos - lengthOfFlatBeginning) / (totalFunctionalLengthInPercent - lengthOfFlatBeginning);
+	        float interpol				= (tempXPos - lengthOfFlatBeginning) / (totalFunctionalLength - lengthOfFlatBeginning);
 
 			if (interpol < 0)
 			{
@@ -680,26 +680,26 @@ public class TerrainGenerator : MonoBehaviour
 		// positive angle gives a positive xAxis.y and, through yPosDown, falling ground.
 		Vector3		xAxis												= (rotate * new Vector3(1.0f, 0, 0)).normalized * (levelHandler.Common.meshDimension.x / levelHandler.Common.meshSegments);
 
-		float	lengthForDownTo											= xAxis.x * levelHandler.Common.meshSegments;
-		float	totalFunctionalLengthInPercent							= lengthForDownTo * levelHandler.LastPart.numberOfTerrainParts;
-		// deltaPos advances by the shortened width lengthForDownTo per part. This keeps the noise
+		float	lastPartWidth											= xAxis.x * levelHandler.Common.meshSegments;
+		float	totalFunctionalLength									= lastPartWidth * levelHandler.LastPart.numberOfTerrainParts;
+		// deltaPos advances by the shortened width lastPartWidth per part. This keeps the noise
 		// position in step with startPosition, which is chained from the previous part's end.
 		float	deltaPos												= (levelHandler.Common.meshDimension.x) * levelHandler.GetIndexOfLastPart() + (xAxis.x * levelHandler.Common.meshSegments) * linearTerrainIndex;
 
-		for (int meshSegementIndex = -1; meshSegementIndex <= levelHandler.Common.meshSegments + 1; ++meshSegementIndex)
+		for (int meshSegmentIndex = -1; meshSegmentIndex <= levelHandler.Common.meshSegments + 1; ++meshSegmentIndex)
 		{
 			Surfacepoint surfacepoint	= new Surfacepoint();
 
 			//X (Distance)
-			float x						= xAxis.x * meshSegementIndex;
+			float x						= xAxis.x * meshSegmentIndex;
 			
 			//Y (Height) by PerlinNoise
 			float flatOffset			= (levelHandler.FirstPart.isFlat) ? -levelHandler.Common.meshDimension.x : 0.0f;
 			
 			float deltaX				= linearTerrainIndex * (xAxis.x * levelHandler.Common.meshSegments) + x;
 
-			float lengthDeltaDown		= deltaX / totalFunctionalLengthInPercent;
-			float lengthDeltaFadeIn		= (deltaX / totalFunctionalLengthInPercent) / (levelHandler.LastPart.lengthOfHillStretchFade / 100);
+			float lengthDeltaDown		= deltaX / totalFunctionalLength;
+			float lengthDeltaFadeIn		= (deltaX / totalFunctionalLength) / (levelHandler.LastPart.lengthOfHillStretchFade / 100);
 			
 
 			if (lengthDeltaDown < 0)
@@ -723,7 +723,7 @@ public class TerrainGenerator : MonoBehaviour
 			// yPosDown eases from 0 toward the straight-slope drop at this distance and equals
 			// that drop once lengthDeltaDown is 1. It is subtracted from the noise and stored
 			// negated as zeroHeight.
-			float yPosDown		= Mathf.SmoothStep(0, xAxis.y * meshSegementIndex + linearTerrainIndex * xAxis.y * levelHandler.Common.meshSegments, lengthDeltaDown);
+			float yPosDown		= Mathf.SmoothStep(0, xAxis.y * meshSegmentIndex + linearTerrainIndex * xAxis.y * levelHandler.Common.meshSegments, lengthDeltaDown);
 
 			// Noise amplitude shrinks from full to zero over the first lengthOfHillStretchFade
 			// percent of the last section.
@@ -768,23 +768,23 @@ public class TerrainGenerator : MonoBehaviour
 		float upMeshSegmentHeight							= levelHandler.RampPart.upValue / levelHandler.Common.meshSegments;
 		float xDelta										= levelHandler.Common.meshDimension.x / levelHandler.Common.meshSegments;
 
-		float totalLengthInPercent							= levelHandler.Common.meshDimension.x * levelHandler.LastPart.numberOfTerrainParts;
+		float totalLength									= levelHandler.Common.meshDimension.x * levelHandler.LastPart.numberOfTerrainParts;
 
 		//Up
 		float slopeUpDeltaDirYPos							= deltaPoint.y;
 		float currentHillDirYPos							= -deltaPoint.y;
 
-		for (int meshSegementIndex = -1; meshSegementIndex <= levelHandler.Common.meshSegments + 1; ++meshSegementIndex)
+		for (int meshSegmentIndex = -1; meshSegmentIndex <= levelHandler.Common.meshSegments + 1; ++meshSegmentIndex)
 		{
 			Surfacepoint surfacepoint	= new Surfacepoint();
 
 			//X (Distance)
-			float deltaX				= linearTerrainIndex * (xDelta * levelHandler.Common.meshSegments) + xDelta * meshSegementIndex;
+			float deltaX				= linearTerrainIndex * (xDelta * levelHandler.Common.meshSegments) + xDelta * meshSegmentIndex;
 
-			// lengthDeltaUp reaches 1 after lengthOfUpDirection percent of totalLengthInPercent.
+			// lengthDeltaUp reaches 1 after lengthOfUpDirection percent of totalLength.
 			// Until then the slope grows by upValue/segments per step, and afterwards it shrinks
 			// by the same amount.
-			float lengthDeltaUp			= (deltaX / totalLengthInPercent) / (levelHandler.RampPart.lengthOfUpDirection / 100);
+			float lengthDeltaUp			= (deltaX / totalLength) / (levelHandler.RampPart.lengthOfUpDirection / 100);
 			
 			if (lengthDeltaUp < 0)
 			{
@@ -795,10 +795,10 @@ public class TerrainGenerator : MonoBehaviour
 				lengthDeltaUp	= 1;
 			}
 
-			float tmpX		= xDelta * meshSegementIndex;
+			float tmpX		= xDelta * meshSegmentIndex;
             float yPos		= 0;
 	            
-			if (meshSegementIndex < 0)
+			if (meshSegmentIndex < 0)
 			{
             	yPos	= currentHillDirYPos;
             }
