@@ -493,8 +493,7 @@ public class LevelExporter : MonoBehaviour {
         // The end index is inclusive, so index 3 saves four points; points past the splinemap's
         // end are not saved.
         for(int i = 0; i <= options.startSplinePieceEndsOnIndex && i < splinemapList.Count; i++) {
-            BezierSpline.BezierSplinePoint splinePoint = splinemapList[i];
-            SetSaveElement(splineDoc, startSplinePieceElm, "SplinePoint", splinePoint);
+            SetSaveElement(splineDoc, startSplinePieceElm, "SplinePoint", splinemapList[i]);
         }
 
         SaveFile(splineDoc, options.splineFilename);
@@ -519,8 +518,7 @@ public class LevelExporter : MonoBehaviour {
         // Saves from this index to the end of the splinemap; an index past the count saves an
         // empty piece.
         for(int i = options.endSplinePieceStartInIndex; i < splinemapList.Count; i++) {
-            BezierSpline.BezierSplinePoint splinePoint = splinemapList[i];
-            SetSaveElement(splineDoc, endSplinePieceElm, "SplinePoint", splinePoint);
+            SetSaveElement(splineDoc, endSplinePieceElm, "SplinePoint", splinemapList[i]);
         }
 
         SaveFile(splineDoc, options.splineFilename);
@@ -615,15 +613,15 @@ public class LevelExporter : MonoBehaviour {
     /// </summary>
     private void TriggerLoadUpdate() {
         EditorTerrainHandler[] activeEditorTerrainHandlers = FindObjectsOfType(typeof(EditorTerrainHandler)) as EditorTerrainHandler[];
-        EditorSplineTerrainHandler[] activeEditorSplineTerrainHandler = FindObjectsOfType(typeof(EditorSplineTerrainHandler)) as EditorSplineTerrainHandler[];
+        EditorSplineTerrainHandler[] activeEditorSplineTerrainHandlers = FindObjectsOfType(typeof(EditorSplineTerrainHandler)) as EditorSplineTerrainHandler[];
         int activeCount = activeEditorTerrainHandlers.Length;
-        int activeSplineCount = activeEditorSplineTerrainHandler.Length;
+        int activeSplineCount = activeEditorSplineTerrainHandlers.Length;
 
         for(int i = 0; i < activeCount; i++) {
             activeEditorTerrainHandlers[i].OnLoading();
         }
         for(int i = 0; i < activeSplineCount; i++) {
-            activeEditorSplineTerrainHandler[i].OnLoading();
+            activeEditorSplineTerrainHandlers[i].OnLoading();
         }
     }
 
@@ -1105,33 +1103,33 @@ public class LevelExporter : MonoBehaviour {
             return;
         }
 
-        string tmpColor = string.Empty;
-        Color tmpDest = new Color();
+        string colorString = string.Empty;
+        Color color = new Color();
 
         // Read new value:
-        GetSaveAttribute(ref tmpColor, element, "color");
+        GetSaveAttribute(ref colorString, element, "color");
 
         // Calculate value:
-        if(tmpColor != string.Empty) {
-            if(tmpColor.Length == 8) {
-                tmpDest.a = Convert.ToInt32(tmpColor.Substring(0, 2), 16) / 255f;
-                tmpDest.r = Convert.ToInt32(tmpColor.Substring(2, 2), 16) / 255f;
-                tmpDest.g = Convert.ToInt32(tmpColor.Substring(4, 2), 16) / 255f;
-                tmpDest.b = Convert.ToInt32(tmpColor.Substring(6, 2), 16) / 255f;
+        if(colorString != string.Empty) {
+            if(colorString.Length == 8) {
+                color.a = Convert.ToInt32(colorString.Substring(0, 2), 16) / 255f;
+                color.r = Convert.ToInt32(colorString.Substring(2, 2), 16) / 255f;
+                color.g = Convert.ToInt32(colorString.Substring(4, 2), 16) / 255f;
+                color.b = Convert.ToInt32(colorString.Substring(6, 2), 16) / 255f;
             }
-            else if(tmpColor.Length == 6) {
-                tmpDest.a = 1f;
-                tmpDest.r = Convert.ToInt32(tmpColor.Substring(0, 2), 16) / 255f;
-                tmpDest.g = Convert.ToInt32(tmpColor.Substring(2, 2), 16) / 255f;
-                tmpDest.b = Convert.ToInt32(tmpColor.Substring(4, 2), 16) / 255f;
+            else if(colorString.Length == 6) {
+                color.a = 1f;
+                color.r = Convert.ToInt32(colorString.Substring(0, 2), 16) / 255f;
+                color.g = Convert.ToInt32(colorString.Substring(2, 2), 16) / 255f;
+                color.b = Convert.ToInt32(colorString.Substring(4, 2), 16) / 255f;
             }
             else {
-                Debug.LogWarning("TerrainLevel.GetSaveAttribute(): The colorString " + tmpColor + " is no valid value. It will be ignored.");
+                Debug.LogWarning("TerrainLevel.GetSaveAttribute(): The colorString " + colorString + " is no valid value. It will be ignored.");
             }
         }
 
         // Set value:
-        dest = tmpDest;
+        dest = color;
     }
 
     /// <summary>
@@ -1174,12 +1172,12 @@ public class LevelExporter : MonoBehaviour {
     // Save and load flags:
     [System.Serializable]
     public class Options {
-        public string levelName = "[NONE]";
-        public string globalLevelName = "[NONE]";
-        public string splineFilename = "[NONE]";
         /// <summary>
         /// The file names have no extension; they name resources below Assets/Resources.
         /// </summary>
+        public string levelName = "[NONE]";
+        public string globalLevelName = "[NONE]";
+        public string splineFilename = "[NONE]";
         public bool useSplineTerrainOnLevelstart = true;
         public int startSplinePieceEndsOnIndex = 3;
         public int endSplinePieceStartInIndex = 40;
