@@ -60,40 +60,40 @@ public class SplineUtil {
             case BaseSpline.SplineWrapMode.Loop:
                 if (pos < 0) {
                     // Shifts up by whole lengths into 0..len, so pos -2.5 with len 1 gives 0.5.
-                    int tmpLoop = (int)(-pos / len) + 1;
-                    pos += tmpLoop * len;
+                    int passes = (int)(-pos / len) + 1;
+                    pos += passes * len;
                 } else if (pos >= len) {
-                    int tmpLoop = (int)(pos / len);
-                    pos -= tmpLoop * len;
+                    int passes = (int)(pos / len);
+                    pos -= passes * len;
                 }
                 break;
             case BaseSpline.SplineWrapMode.PingPong:
                 if (pos < 0) {
-                    int tmpLoop = (int)(-pos / len) + 1;
+                    int passes = (int)(-pos / len) + 1;
                     // An odd pass count mirrors the remainder. With len 1, pos -0.25 gives 0.25,
                     // pos 1.25 gives 0.75 and pos 2.25 gives 0.25.
-                    if (tmpLoop % 2 == 0) {
-                        pos += tmpLoop * len;
+                    if (passes % 2 == 0) {
+                        pos += passes * len;
                     } else {
-                        pos = len - (pos + tmpLoop * len);
+                        pos = len - (pos + passes * len);
                     }
                 } else if (pos >= len) {
-                    int tmpLoop = (int)(pos / len);
-                    if (tmpLoop % 2 == 0) {
-                        pos -= tmpLoop * len;
+                    int passes = (int)(pos / len);
+                    if (passes % 2 == 0) {
+                        pos -= passes * len;
                     } else {
-                        pos = len - (pos - tmpLoop * len);
+                        pos = len - (pos - passes * len);
                     }
                 }
                 break;
             // Uses the same arithmetic as Loop.
             case BaseSpline.SplineWrapMode.Repeat:
                 if (pos < 0) {
-                    int tmpLoop = (int)(-pos / len) + 1;
-                    pos += tmpLoop * len;
+                    int passes = (int)(-pos / len) + 1;
+                    pos += passes * len;
                 } else if (pos >= len) {
-                    int tmpLoop = (int)(pos / len);
-                    pos -= tmpLoop * len;
+                    int passes = (int)(pos / len);
+                    pos -= passes * len;
                 }
                 break;
             case BaseSpline.SplineWrapMode.Once:
