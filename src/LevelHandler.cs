@@ -94,7 +94,6 @@ public class LevelHandler : MonoBehaviour
 	/// </summary>
 	public void ValidateVariables()
 	{
-		// The ramp reads the previous part's point meshSegments - 3.
 		Common.meshSegments					= Mathf.Max(Common.meshSegments, 3);
 		Common.meshDimension.x				= Mathf.Max(Common.meshDimension.x, 0.1f);
 		Common.meshDimension.y				= Mathf.Max(Common.meshDimension.y, 0.1f);
