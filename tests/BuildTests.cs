@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The jobs that need nothing but the engine: Billboard, DisableWithTimer, Global, SplineUtil.
+// The classes that need nothing but the engine: Billboard, DisableWithTimer, Global, SplineUtil.
 public class BuildTests
 {
 	static void Near(Vector3[] expected, Vector3[] actual)

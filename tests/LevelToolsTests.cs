@@ -1,5 +1,5 @@
-// The level tools (issue 3) in the editor scene: each job started as a designer would (flags and
-// frames), then the rules the jobs rest on.
+// The level tools in the editor scene: each tool started as a designer would (flags and
+// frames), then the rules the tools rest on.
 using System;
 using System.IO;
 using System.Xml;
@@ -24,7 +24,7 @@ public class LevelToolsTests
 		return part.terrainInfo.startPosition + new Vector3(s.point.x, s.point.y, 0f);
 	}
 
-	// ---- the jobs ----
+	// ---- the tools ----
 
 	[Fact]
 	public void GenerateTerrain_BuildsJoinedPartsWithMeshesAndAFlatOrHillBeginning()

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The ride (issue 4): CharacterController and CharacterCamera as the ride scene (Scenes.BuildRide)
+// The ride: CharacterController and CharacterCamera as the ride scene (Scenes.BuildRide)
 // joins them on the shipped levels, then the rules they rest on. Each test runs in a temp copy of
 // Assets/Resources and reads what the game printed (sounds, achievements).
 public class RideTests : TempWorld
@@ -76,7 +76,7 @@ public class RideTests : TempWorld
 		Engine.Frame(1f / 60f);
 	}
 
-	// ---- the jobs
+	// ---- the scenes
 
 	[Fact]
 	public void TheEnginePowersUpAndTheCarDrivesItselfForward()

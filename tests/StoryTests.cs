@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The story (issue 5): ScenarioHandler and StoryscoreDisplayer as the ride and story score scenes
+// The story: ScenarioHandler and StoryscoreDisplayer as the ride and story score scenes
 // (Scenes.BuildRide, Scenes.BuildStoryscore) join them on the shipped levels, then the rules they
 // rest on. Each test runs in a temp copy of Assets/Resources (the savegame lands in its
 // PersistentData) and reads what the game printed.
@@ -53,7 +53,7 @@ public class StoryTests : TempWorld
 		Engine.Reset();
 	}
 
-	// ---- the jobs
+	// ---- the scenes
 
 	[Fact]
 	public void RideOverThreeLevelsEndsInTheScenarioscoreAndASavedStory()
